@@ -1,0 +1,32 @@
+using EasyPay.Control;
+using EasyPay.Model;
+using EasyPay.Utils;
+using EasyPay.ViewModel;
+using HandyControl.Controls;
+using System.Windows;
+
+namespace EasyPay.View
+{
+    /// <summary>
+    /// BuyVIP.xaml 的交互逻辑
+    /// </summary>
+    public partial class BuyVIP
+    {
+        public BuyVIP()
+        {
+            InitializeComponent();
+            DataContext = new BuyVIPViewModel();
+        }
+
+        private void CloseButton_Click(object sender, RoutedEventArgs e)
+        {
+
+        }
+
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+            Dialog.Show(new SubscribeControl(), "BuyVIP");
+
+        }
+    }
+}
