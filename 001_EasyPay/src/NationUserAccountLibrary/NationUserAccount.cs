@@ -114,7 +114,7 @@ namespace EasyPay
         public bool GetUserInfoByToken()
         {
             var TokenLoginJsonModel = LantanexJsonModel.GetUserTokenLoginModel(accessToken);
-            var request = new RestRequest("https://pay.camoryapps.com/appPay/api/user/info/tokenLogin", Method.POST);
+            var request = new RestRequest(AccountConfig.PayServerURL + "/appPay/api/user/info/tokenLogin", Method.POST);
             request.AddJsonBody(TokenLoginJsonModel);
             var data = restClient.Post<LantanexWrapUserInfoJsonModel>(request);
             if (IsResultOK(data))
@@ -263,7 +263,7 @@ namespace EasyPay
             {
                 CurrentLPrivilegeStatus = PrivilegeStatus.Loading;
                 var JsonModel = LantanexJsonModel.GetPriceItemModel(priceIds);
-                var request = new RestRequest("https://pay.camoryapps.com/appPay/api/pay/price/getPrice", Method.POST);
+                var request = new RestRequest(AccountConfig.PayServerURL + "/appPay/api/pay/price/getPrice", Method.POST);
                 request.AddJsonBody(JsonModel);
                 var restdata = restClient.Post<LantanexWrapPrivilegeJsonModel>(request);
                 if (IsResultOK(restdata))
@@ -349,7 +349,7 @@ namespace EasyPay
 
         protected bool GetUserInfo(LantanexJsonModel lantanexJsonModel)
         {
-            var request = new RestRequest("https://pay.camoryapps.com/appPay/api/user/info/threePartiesLogin", Method.POST);
+            var request = new RestRequest(AccountConfig.PayServerURL + "/appPay/api/user/info/threePartiesLogin", Method.POST);
 
             request.AddJsonBody(lantanexJsonModel);
             var data = restClient.Post<LantanexWrapUserInfoJsonModel>(request);
@@ -368,7 +368,7 @@ namespace EasyPay
                 {
                     ExpiredDate = expireTime,
                     IsVIP = vip,
-                    UserName = userKey,
+                    UserName = userName,
                     ShowName = userName
                 };
                 SetUserCache();
@@ -400,12 +400,12 @@ namespace EasyPay
             if (userAccountType == EasyPay.LoginType.WeChat)
             {
                 JsonModel.attach = attach;
-                posturl = "https://pay.camoryapps.com/appPay/api/weixin/order/getQrCode";
+                posturl = AccountConfig.PayServerURL + "/appPay/api/weixin/order/getQrCode";
             }
             else
             {
                 JsonModel.body = attach;
-                posturl = "https://pay.camoryapps.com/appPay/api/alipay/order/getQrCode";
+                posturl = AccountConfig.PayServerURL + "/appPay/api/alipay/order/getQrCode";
             }
             var request = new RestRequest(posturl, Method.POST);
 

@@ -14,5 +14,10 @@ namespace EasyPay.View
             InitializeComponent();
             DataContext = new QRCodeViewModel();
         }
+
+        private void UserControl_Loaded(object sender, System.Windows.RoutedEventArgs e)
+        {
+            (DataContext as QRCodeViewModel)?.LoadedCommand.Execute(null);
+        }
     }
 }

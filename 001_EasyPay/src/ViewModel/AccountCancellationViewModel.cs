@@ -70,7 +70,7 @@ namespace EasyPay.ViewModel
                 {
                     var _model = new LantanexJsonModel() { accessToken = userAccount.accessToken };
                     var jsonData = JsonConvert.SerializeObject(_model);
-                    var _request = new RestRequest("https://pay.example/appPay/api/user/info/theCancellation", Method.POST, DataFormat.Json);
+                    var _request = new RestRequest(AccountConfig.PayServerURL + "/appPay/api/user/info/theCancellation", Method.POST, RestSharp.DataFormat.Json);
                     _request.AddJsonBody(_model);
                     var res = restClient.Post<LantanexWrapPrivilegeJsonModel>(_request);
                     if(userAccount.IsResultOK(res))

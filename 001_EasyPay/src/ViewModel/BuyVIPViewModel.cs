@@ -387,7 +387,7 @@ namespace EasyPay.ViewModel
             if (this.UserLoginStatus == LoginStatus.Fail)
             {
                 if (CurrentPlatfrom == Platform.win32)
-                    await this.Initialize<UserLoginViewModel>(Dialog.Show<View.UserLogin>("BuyVIP"), v =>
+                    await Dialog.Show<View.UserLogin>("BuyVIP").Initialize<UserLoginViewModel>(v =>
                       {
 
                       }).GetResultAsync<bool>();
@@ -407,7 +407,7 @@ namespace EasyPay.ViewModel
 
         private async void DoPurchase(PrivilegeItem privilegeItem,string arg)
         {
-            if (UserAccountHelper.DefaultAccount.CurrentPlatform == Platform.win32)
+            if (UserAccountHelper.DefaultAccount.CurrentPlatform != Platform.win32)
             {
                 var tResult = await UserAccountHelper.DefaultAccount.Purchase(privilegeItem);
                 if (tResult.IsSuccess)
@@ -422,7 +422,7 @@ namespace EasyPay.ViewModel
             }
             else
             {
-                await this.Initialize<QRCodeViewModel>(Dialog.Show<View.QRCode>("BuyVIP"), v =>
+                await Dialog.Show<View.QRCode>("BuyVIP").Initialize<QRCodeViewModel>(v =>
                  {
                      v.Privilege = privilegeItem;
                  }).GetResultAsync<object>();

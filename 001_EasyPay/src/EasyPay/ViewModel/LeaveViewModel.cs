@@ -34,7 +34,7 @@ namespace EasyPay.ViewModel
 
         public bool IsDisplayDoubleEleven
         {
-            get => DateTime.Now < DateTime.Parse("2021/12/01 00:00:00") && UserAccountHelper.CurrentPlatform != Platform.mac;
+            get => DateTime.Now < DateTime.Parse("2021/12/01 00:00:00") && UserAccountHelper.DefaultAccount.CurrentPlatform != Platform.mac;
         }
 
         public bool IsShowDiscountNative => IsShowDiscount && UserAccountHelper.DefaultAccount.CurrentPlatform == Platform.win32;

@@ -18,6 +18,11 @@ namespace EasyPay.View
             DataContext = new BuyVIPViewModel();
         }
 
+        private void UserControl_Loaded(object sender, RoutedEventArgs e)
+        {
+            (DataContext as BuyVIPViewModel)?.LoadCommand.Execute(null);
+        }
+
         private void CloseButton_Click(object sender, RoutedEventArgs e)
         {
 
