@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using PDFConverter.Common;
 using PDFConverter.Enums;
 using PDFConverter.Extension;
 using PDFConverter.Models;
@@ -113,7 +112,7 @@ namespace PDFConverter.Views
                 try
                 {
                     var imageInfo = (sender as ListBoxItem).DataContext as PdfPageInfo;
-                    var pdfDocument = App.Locator.PDFSplit.CurrentDocument as PDFiumSharp.PdfDocument;
+                    var pdfDocument = ViewModel.CurrentDocument;
                     var page = pdfDocument.Pages[imageInfo.PageIndex - 1];
                     using (var img = new PDFiumSharp.PDFiumBitmap((int)page.Width, (int)page.Height, true))
                     {

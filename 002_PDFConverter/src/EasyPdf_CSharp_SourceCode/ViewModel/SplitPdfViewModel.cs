@@ -86,6 +86,39 @@ namespace PDFConverter.ViewModel
         public SplitPdfViewModel()
         {
             SplitPdfCommand = new RelayCommand(SplitPdf, false);
+            RightKeyCmd = new RelayCommand(RightKeyMethod);
+        }
+
+        /// <summary>
+        /// 右键菜单添加文件
+        /// </summary>
+        public RelayCommand RightKeyCmd { get; private set; }
+
+        private async void RightKeyMethod()
+        {
+            var fileNames = App.AssociateFiles.Where(x => Path.GetExtension(x).ToLower() == ".pdf").ToArray();
+            App.ClearExeAction();
+            if (fileNames.Length > 0)
+            {
+                Clear();
+                FilePath = fileNames.First();
+                if (await GetFileDetailsInfo(new string[] { FilePath }))
+                {
+                    await ConvertToImages(FilePath);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 清空文件与页面
+        /// </summary>
+        public void Clear()
+        {
+            PdfFileDetails.Clear();
+            PdfPageInfos.Clear();
+            tokenSource?.Cancel();
+            CurrentDocument?.Dispose();
+            IsEnableStart = false;
         }
 
         /// <summary>

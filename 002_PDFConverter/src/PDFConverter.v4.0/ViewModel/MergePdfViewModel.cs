@@ -110,6 +110,22 @@ namespace PDFConverter.ViewModel
             MergePdfCommand = new RelayCommand(MergePdf, false);
             MoveUpCommand = new RelayCommand<DataGridRow>(MoveUp, false);
             MoveDownCommand = new RelayCommand<DataGridRow>(MoveDown, false);
+            RightKeyCmd = new RelayCommand(RightKeyMethod);
+        }
+
+        /// <summary>
+        /// 右键菜单添加文件
+        /// </summary>
+        public RelayCommand RightKeyCmd { get; private set; }
+
+        private async void RightKeyMethod()
+        {
+            var fileNames = App.AssociateFiles.Where(x => Path.GetExtension(x).ToLower() == ".pdf").ToArray();
+            App.ClearExeAction();
+            if (fileNames.Length > 0)
+            {
+                await GetFileDetailsInfo(fileNames);
+            }
         }
 
         public override async void LoadPdf()

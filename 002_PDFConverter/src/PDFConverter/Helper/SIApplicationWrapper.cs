@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using Microsoft.VisualBasic.ApplicationServices;
 
 namespace PDFConverter.Helper
@@ -9,9 +11,16 @@ namespace PDFConverter.Helper
     {
         public SIApplicationWrapper() => this.IsSingleInstance = true;
 
+        [STAThread]
+        public static void Main(string[] args) => new SIApplicationWrapper().Run(args);
+
         protected override bool OnStartup(StartupEventArgs eventArgs)
         {
             //启动App
+            App.AssociateFiles = eventArgs.CommandLine.ToArray();
+            var app = new App();
+            app.InitializeComponent();
+            app.Run();
             base.OnStartup(eventArgs);
             return false;
         }

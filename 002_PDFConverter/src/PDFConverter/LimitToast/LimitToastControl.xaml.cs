@@ -31,7 +31,7 @@ namespace PDFConverter.LimitToast
         /// <summary>
         /// 显示限制弹窗
         /// </summary>
-        public static async Task<bool> ShowLimitToastAsync(string funcSource, ConvertType converType, bool isShowToast,bool isTransComplet)
+        public static async Task<bool> ShowLimitToastAsync(string funcSource, ConvertType converType, bool isShowToast,bool isTransComplet = false)
         {
             //发送大数据
             string action = "限制弹窗-弹起";

@@ -393,7 +393,7 @@ namespace PDFConverter.ViewModel
             }
             if (document != null && document.PageCount > 0)
             {
-                document.SecuritySettings.DocumentSecurityLevel = PdfDocumentSecurityLevel.None;
+                document.SecurityHandler.SetEncryptionToNoneAndResetPasswords();
                 string check = "";
                 if (document.CanSave(ref check))
                 {

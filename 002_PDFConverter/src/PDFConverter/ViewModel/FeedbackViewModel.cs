@@ -1,4 +1,3 @@
-using CommonLibrary.Utils;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using HandyControl.Controls;

@@ -466,7 +466,7 @@ namespace PDFConverter.ViewModel
             if (pdfDocument != null && pdfDocument.PageCount > 0)
             {
                 //转换前先保存一份
-                pdfDocument.SecuritySettings.DocumentSecurityLevel = PdfDocumentSecurityLevel.None;
+                pdfDocument.SecurityHandler.SetEncryptionToNoneAndResetPasswords();
                 string errorMessage = "";
                 if (pdfDocument.CanSave(ref errorMessage))
                 {

@@ -195,7 +195,7 @@ namespace PDFConverter.ViewModel
             }
             if (doc != null && doc.PageCount > 0)
             {
-                doc.SecuritySettings.DocumentSecurityLevel = PdfDocumentSecurityLevel.None;//删除密码
+                doc.SecurityHandler.SetEncryptionToNoneAndResetPasswords();//删除密码
                 string error = "";
                 if (doc.CanSave(ref error))
                 {

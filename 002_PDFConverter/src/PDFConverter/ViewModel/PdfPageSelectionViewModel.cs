@@ -16,7 +16,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using PDFConverter.Models.Progress;
-using PDFConverter.Service;
 using System.Drawing;
 using HandyControl.Controls;
 using HandyControl.Data;

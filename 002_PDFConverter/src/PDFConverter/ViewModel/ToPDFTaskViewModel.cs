@@ -16,11 +16,7 @@ using PDFConverter.Helper;
 using PDFConverter.LimitToast;
 using PDFConverter.Models;
 using PDFConverter.Models.Progress;
-using PDFConverter.View.Dialog;
 using PDFConverter.ViewModel.Progress;
-using IFileHelper = CommonLibrary.Helpers.IFileHelper;
-using PDFConverter.Web;
-using CommonLibrary.Extension;
 
 namespace PDFConverter.ViewModel
 {

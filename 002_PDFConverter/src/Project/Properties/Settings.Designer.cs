@@ -24,5 +24,17 @@ namespace PDFConverter.Properties {
                 this["FirstInstallTime"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("0")]
+        public int LaunchTimes {
+            get {
+                return ((int)(this["LaunchTimes"]));
+            }
+            set {
+                this["LaunchTimes"] = value;
+            }
+        }
     }
 }

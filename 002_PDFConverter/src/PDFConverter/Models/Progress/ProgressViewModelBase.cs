@@ -217,7 +217,7 @@ namespace PDFConverter.Models.Progress
 
         private string GetOutputPath()
         {
-            return Utils.PathUtils.CreateFileDirectoryIfNeed("ProcessedFiles");
+            return PDFConverter.Tool.Utils.PathUtils.CreateFileDirectoryIfNeed("ProcessedFiles");
         }
 
         internal virtual string GetProgressTips()

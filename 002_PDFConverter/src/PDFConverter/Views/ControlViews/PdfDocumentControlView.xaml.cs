@@ -20,7 +20,7 @@ using PDFConverter.Interfaces;
 using PDFConverter.Models;
 using PDFConverter.Utils;
 using System.Windows.Documents;
-using DrawTools.Utils;
+using EasyPay.Utils;
 using ItemsControl = System.Windows.Controls.ItemsControl;
 using Point = System.Windows.Point;
 using System.Diagnostics;

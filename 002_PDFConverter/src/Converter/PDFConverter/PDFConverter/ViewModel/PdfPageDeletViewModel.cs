@@ -203,7 +203,7 @@ namespace PDFConverter.ViewModel
 			}
 			if (outputDocument != null && outputDocument.PageCount > 0)
 			{
-				outputDocument.SecuritySettings.DocumentSecurityLevel = PdfSharp.Pdf.Security.PdfDocumentSecurityLevel.None;
+				outputDocument.SecurityHandler.SetEncryptionToNoneAndResetPasswords();
 				string privilege = "";
 				if (outputDocument.CanSave(ref privilege))
 				{

@@ -1,6 +1,5 @@
 using CommonLibrary;
 using CommonLibrary.Log;
-using CommonLibrary.Singleton;
 using Microsoft.Win32;
 using PDFConverter.Enums;
 using PDFConverter.Helper;

@@ -1,6 +1,5 @@
 using CommonLibrary;
 using CommonLibrary.Log;
-using CommonLibrary.Singleton;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using Microsoft.Win32;
