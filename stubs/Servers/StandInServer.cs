@@ -23,6 +23,8 @@ namespace Servers
 
         public PayService Pay { get; }
 
+        public FeedbackService Feedback { get; } = new FeedbackService();
+
         public void Start()
         {
             listener.Start();
@@ -52,11 +54,22 @@ namespace Servers
             try
             {
                 var path = context.Request.Url.AbsolutePath;
-                if (path.StartsWith("/appPay/api/", StringComparison.Ordinal))
+                using var body = new MemoryStream();
+                context.Request.InputStream.CopyTo(body);
+                if (path.StartsWith("/convert/", StringComparison.Ordinal))
                 {
-                    using var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8);
-                    var body = reader.ReadToEnd();
-                    var (status, answer) = Pay.Handle(path.Substring("/appPay/api/".Length), string.IsNullOrWhiteSpace(body) ? null : JsonNode.Parse(body) as JsonObject);
+                    var converted = ConvertService.Convert(Multipart.Parse(body.ToArray(), context.Request.ContentType));
+                    response.StatusCode = 200;
+                    response.ContentType = "application/octet-stream";
+                    response.ContentLength64 = converted.Length;
+                    response.OutputStream.Write(converted, 0, converted.Length);
+                    response.Close();
+                }
+                else if (path.StartsWith("/appPay/api/", StringComparison.Ordinal) || path == "/feedback")
+                {
+                    var text = Encoding.UTF8.GetString(body.ToArray());
+                    var request = string.IsNullOrWhiteSpace(text) ? null : JsonNode.Parse(text) as JsonObject;
+                    var (status, answer) = path == "/feedback" ? Feedback.Handle(request) : Pay.Handle(path.Substring("/appPay/api/".Length), request);
                     WriteJson(response, status, answer);
                 }
                 else
@@ -66,7 +79,7 @@ namespace Servers
             }
             catch (Exception e)
             {
-                WriteJson(response, 400, PayService.Failure(400, e.Message));
+                WriteJson(response, 422, PayService.Failure(422, e.Message));
             }
         }
 

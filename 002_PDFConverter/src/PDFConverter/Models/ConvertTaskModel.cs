@@ -83,12 +83,14 @@ namespace PDFConverter.Models
 			string saveExtension = GetSaveExtension();
             if(string.IsNullOrEmpty(saveExtension))
 			{
+                ExecuteState = ExecuteState.Failed;
                 return;
 			}
             
             string savePath = GetSavePath();
             if (string.IsNullOrEmpty(savePath))
             {
+                ExecuteState = ExecuteState.Failed;
                 return;
             }
 

@@ -285,6 +285,7 @@ namespace PDFConverter.ViewModel
                      taskModel.LoadState != LoadState.Loading)
                 {
                     CurrentList.Remove(taskModel);
+                    TaskQueue.Remove(taskModel);
                     taskModel.PropertyChanged -= ConvertTaskModel_PropertyChanged;
                 }
             });
@@ -646,9 +647,10 @@ namespace PDFConverter.ViewModel
                 if (sender2.ExecuteState == ExecuteState.Succeed)
                 {
                     ConvertTaskSucceed(sender2);
+                }
 
                     //上传成功任务到图表
-                    if (ConvertingQueue.Count == 0 && TaskQueue.Count == 0)
+                    if ((sender2.ExecuteState == ExecuteState.Succeed || sender2.ExecuteState == ExecuteState.Failed) && ConvertingQueue.Count == 0 && TaskQueue.Count == 0)
                     {
                         float num = (float)(CompletedTasks.FindAll(delegate (ConvertTaskModel o)
                         {
@@ -659,7 +661,6 @@ namespace PDFConverter.ViewModel
 
                         CompletedTasks.Clear();
                     }
-                }
 
                 if (sender2.ExecuteState == ExecuteState.Failed)
                 {
