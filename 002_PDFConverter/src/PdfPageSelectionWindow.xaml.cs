@@ -194,8 +194,23 @@ namespace PDFConverter.Views
             ViewModel.ListBoxItemUnloadedCommand.Execute(listItem);
         }
 
+        private void BlurWindow_Loaded(object sender, RoutedEventArgs e)
+        {
+            ViewModel.LoadedCommand.Execute(null);
+        }
+
+        private void CbSplitMethod_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ViewModel.IsPageSplit = CbSplitMethod.SelectedIndex == 1;
+            ViewModel.IsPointSplit = CbSplitMethod.SelectedIndex == 2;
+        }
+
         private void Determine_Click(object sender, RoutedEventArgs e)
         {
+            if (PDFSplitWP.Visibility == Visibility.Visible)
+            {
+                Uc_TbxContent.Text = TxtPageIndex.Text;
+            }
             DialogResult = true;
         }
 

@@ -42,7 +42,7 @@ namespace PDFConverter.ViewModel
             set
             {
                 selectedPages = value;
-                OnPropertyChanged("selectedPages");
+                OnPropertyChanged("SelectedPages");
             }
         }
 
@@ -54,7 +54,7 @@ namespace PDFConverter.ViewModel
             set
             {
                 fixPointPages = value;
-                OnPropertyChanged("fixPointPages");
+                OnPropertyChanged("FixPointPages");
             }
         }
 
@@ -66,7 +66,7 @@ namespace PDFConverter.ViewModel
             set
             {
                 isPointSplit = value;
-                OnPropertyChanged("isPointSplit");
+                OnPropertyChanged("IsPointSplit");
             }
         }
 
@@ -78,7 +78,7 @@ namespace PDFConverter.ViewModel
             set
             {
                 isPageSplit = value;
-                OnPropertyChanged("isPageSplit");
+                OnPropertyChanged("IsPageSplit");
             }
         }
 

@@ -50,7 +50,7 @@ namespace PDFConverter.ViewModel
             set
             {
                 selectedPages = value;
-                OnPropertyChanged(nameof(selectedPages));
+                OnPropertyChanged(nameof(SelectedPages));
             }
         }
         public bool IsFirstPageSize
@@ -62,7 +62,7 @@ namespace PDFConverter.ViewModel
             set
             {
                 isFirstPageSize = value;
-                OnPropertyChanged(nameof(isFirstPageSize));
+                OnPropertyChanged(nameof(IsFirstPageSize));
             }
         }
         public bool IsA4PageSize
@@ -74,7 +74,7 @@ namespace PDFConverter.ViewModel
             set
             {
                 isA4PageSize = value;
-                OnPropertyChanged(nameof(isA4PageSize));
+                OnPropertyChanged(nameof(IsA4PageSize));
             }
         }
         public bool IsMultipleIntoOne
@@ -86,7 +86,7 @@ namespace PDFConverter.ViewModel
             set
             {
                 isMultipleIntoOne = value;
-                OnPropertyChanged(nameof(isMultipleIntoOne));
+                OnPropertyChanged(nameof(IsMultipleIntoOne));
             }
         }
         public bool IsMultiplePagesIntoPage
@@ -98,7 +98,7 @@ namespace PDFConverter.ViewModel
             set
             {
                 isMultiplePagesIntoPage = value;
-                OnPropertyChanged(nameof(isMultiplePagesIntoPage));
+                OnPropertyChanged(nameof(IsMultiplePagesIntoPage));
             }
         }
 

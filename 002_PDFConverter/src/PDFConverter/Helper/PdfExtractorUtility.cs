@@ -23,15 +23,12 @@ namespace PDFConverter.Helper
             bool asked = false;
             try
             {
-                using (PdfReader.Open(path, PdfDocumentOpenMode.Modify, args => { asked = true; args.Abort = true; }))
-                {
-                    return false;
-                }
+                PdfReader.Open(path, PdfDocumentOpenMode.Modify, args => { asked = true; args.Abort = true; })?.Dispose();
             }
             catch (Exception)
             {
-                return asked;
             }
+            return asked;
         }
 
         /// <summary>

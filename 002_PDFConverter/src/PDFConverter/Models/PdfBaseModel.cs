@@ -17,8 +17,6 @@ namespace PDFConverter.Models
         {
             LoadPdfCommand = new RelayCommand(LoadPdf);
             ClearPdfListCommand = new RelayCommand(() => PdfFileDetails.Clear());
-            DragEnterCommand = new RelayCommand<DragEventArgs>(DragEnter);
-            DropCommand = new RelayCommand<DragEventArgs>(Drop);
             DeleteRowPdfCommand = new RelayCommand<PdfFileDetail>(DeleteRowPdf);
         }
 
@@ -53,8 +51,6 @@ namespace PDFConverter.Models
 
         public RelayCommand LoadPdfCommand { get; }
         public RelayCommand ClearPdfListCommand { get; }
-        public RelayCommand<DragEventArgs> DragEnterCommand { get; }
-        public RelayCommand<DragEventArgs> DropCommand { get; }
         public RelayCommand<PdfFileDetail> DeleteRowPdfCommand { get; }
 
         protected void OnPropertyChanged(string propertyName)

@@ -329,7 +329,7 @@ namespace PDFConverter.ViewModel
                 {
                     try
                     {
-                        if (PdfPageSelectIndex == null || PdfPageSelectIndex.Count < 0)
+                        if (PdfPageSelectIndex == null || PdfPageSelectIndex.Count <= 0)
                         {
                             NetPowAnalysisManager.TrackCustomEventReport(eventName, "", eventActionType, "失败");
                             return;

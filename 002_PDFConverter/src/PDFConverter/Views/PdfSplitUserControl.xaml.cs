@@ -19,9 +19,17 @@ namespace PDFConverter.Views
     {
         bool IsMouseDownSelection = true;
 
+        private SplitPdfViewModel VM => App.Locator.PDFSplit;
+
         public PdfSplitUserControl()
         {
             InitializeComponent();
+        }
+
+        private void CbSplitMethod_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            VM.IsPageSplit = CbSplitMethod.SelectedIndex == 1;
+            VM.IsPointSplit = CbSplitMethod.SelectedIndex == 2;
         }
 
         private void LstPdfImage_SelectionChanged(object sender, SelectionChangedEventArgs e)

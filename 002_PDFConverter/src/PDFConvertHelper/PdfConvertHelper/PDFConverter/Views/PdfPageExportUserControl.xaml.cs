@@ -127,6 +127,7 @@ namespace PDFConverter.Views
                         }
                     }
                 }
+                App.Locator.PDFPageExport.PdfPageSelectIndex = LstPdfImage.Items.Cast<Models.PdfPageInfo>().Where(p => p.IsChecked).Select(p => p.PageIndex).ToList();
                 IsMouseDownSelection = true;
             }
         }

@@ -128,6 +128,7 @@ namespace PDFConverter.Views
                         }
                     }
                 }
+                App.Locator.PDFPageDelet.PdfPageSelectIndex = LstPdfImage.Items.Cast<Models.PdfPageInfo>().Where(p => p.IsChecked).Select(p => p.PageIndex).ToList();
                 IsMouseDownSelection = true;
             }
         }
