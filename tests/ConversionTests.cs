@@ -196,6 +196,7 @@ namespace Tests
             Assert.Null(failure);
             Assert.Equal(".pdf", Path.GetExtension(target));
             Assert.Contains("Invoice 42", PdfText(target));
+            Assert.Equal(1, new PdfDocumentDataModel(target).CurrentPreviewPdfDocument.PageCount);
         }
 
         [Fact]

@@ -125,7 +125,7 @@ namespace PdfiumViewer
                 var size = document.PageSizes[current];
                 var scale = Math.Min(bounds.Width / size.Width, bounds.Height / size.Height);
                 int width = (int)(size.Width * scale), height = (int)(size.Height * scale);
-                var dpi = e.PageSettings.PrinterResolution.X > 0 ? e.PageSettings.PrinterResolution.X : 300;
+                var dpi = e.Graphics.DpiX;
                 using (var image = document.Render(current, (int)(width * dpi / 100f), (int)(height * dpi / 100f), dpi, dpi, PdfRenderFlags.Annotations | PdfRenderFlags.ForPrinting))
                 {
                     e.Graphics.DrawImage(image, new Rectangle(bounds.X, bounds.Y, width, height));

@@ -75,6 +75,7 @@ namespace PDFConverter
             }
             else if (args.Length == 1 && new[] { ".pdf", ".ofd" }.Contains(Path.GetExtension(args[0]).ToLower()))
             {
+                ((MainWindow)Current.MainWindow).PreviewTab.IsSelected = true;
                 Locator.ProgressOfd2Pdf.ProcessOpenFileCmd.Execute(args[0]);
             }
         }

@@ -160,7 +160,7 @@ namespace PDFConverter.Views.ControlViews
 
         public void ZoomOut()
         {
-            _dataContext.Zoom -= 0.3;
+            _dataContext.Zoom = Math.Max(0.1, _dataContext.Zoom - 0.3);
 
         }
 
@@ -172,7 +172,7 @@ namespace PDFConverter.Views.ControlViews
                 {
                     doc.DocumentName = "PDFPrint";
                     //设置打印范围
-                    doc.PrinterSettings.PrintRange = PrintRange.Selection;
+                    doc.PrinterSettings.PrintRange = PrintRange.SomePages;
                     if (printModel.PrintType == LanguageHelper.GetValue("Print_All"))
                     {
                         doc.PrinterSettings.FromPage = 1;
@@ -214,6 +214,7 @@ namespace PDFConverter.Views.ControlViews
                 PdfLabelSave();
                 //保存到path路径下面
                 _dataContext.CurrentPdfDocument.Save(dlg.FileName);
+                _dataContext.UpgradeCurrentPreviewPdfDocument(dlg.FileName);
                 return true;
             }
             return false;
@@ -223,6 +224,7 @@ namespace PDFConverter.Views.ControlViews
         {
             PdfLabelSave();
             _dataContext.CurrentPdfDocument.Save(_dataContext.OriginalFilePath);
+            _dataContext.UpgradeCurrentPreviewPdfDocument(_dataContext.OriginalFilePath);
         }
 
         /// <summary>
@@ -252,6 +254,7 @@ namespace PDFConverter.Views.ControlViews
                         xg.Dispose();
                     }
                 }
+                xg.Dispose();
 
                 //更新注释
                 var outPutAnnotationList = pdfTagList.OfType<DrawGeometryBase>().Where(p => p.DrawingToolType == DrawToolType.Annotation).ToList();
