@@ -544,7 +544,7 @@ namespace PDFConverter.ViewModel
             get
             {
 
-                if (EasyPay.UserAccountHelper.DefaultAccount.User.IsVIP)
+                if (EasyPay.UserAccountHelper.DefaultAccount.User != null && EasyPay.UserAccountHelper.DefaultAccount.User.IsVIP)
                     switch (EasyPay.UserAccountHelper.DefaultAccount.User.CurrentVipType)
                     {
                         case EasyPay.VipType.LimitlessTime:

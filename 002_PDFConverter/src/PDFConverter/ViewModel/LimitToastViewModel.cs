@@ -121,9 +121,9 @@ namespace PDFConverter.ViewModel
             {
                 isShowError = value;
                 if (IsShowError)
-                    this.IsShowErrorImage = "pack://application:,,,/PDFConverter;component/Images\\icon_frustrated.png";
+                    this.IsShowErrorImage = "pack://application:,,,/PDFConverter;component/Images/icon_frustrated.png";
                 else
-                    this.IsShowErrorImage = "pack://application:,,,/PDFConverter;component/Images\\icon_complet.png";
+                    this.IsShowErrorImage = "pack://application:,,,/PDFConverter;component/Images/icon_complet.png";
             }
         }
 
@@ -207,7 +207,7 @@ namespace PDFConverter.ViewModel
         public void OnClose()
         {
 
-            NetPowAnalyTool.SendVipRelatedReporty(IsTransComplet ? "限制弹窗-关闭" : "限制弹窗-关闭", EventActionType, funcSource);
+            NetPowAnalyTool.SendVipRelatedReporty(IsTransComplet ? "限制弹窗-关闭" : "完成弹窗-关闭", EventActionType, funcSource);
 
             CloseAction?.Invoke();
         }
