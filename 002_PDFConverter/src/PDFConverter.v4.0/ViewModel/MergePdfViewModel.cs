@@ -120,8 +120,7 @@ namespace PDFConverter.ViewModel
 
         private async void RightKeyMethod()
         {
-            var fileNames = App.AssociateFiles.Where(x => Path.GetExtension(x).ToLower() == ".pdf").ToArray();
-            App.ClearExeAction();
+            var fileNames = TakeAssociatePdfs();
             if (fileNames.Length > 0)
             {
                 await GetFileDetailsInfo(fileNames);

@@ -112,18 +112,29 @@ namespace PDFConverter.Helper
         /// </summary>
         public static Task<bool> SplitPDFByPage(string src, string outDir, PdfFileDetail pdf)
         {
+            return RunInBackground(() =>
+            {
+                using (var source = PdfReader.Open(src, PdfDocumentOpenMode.Import))
+                {
+                    for (int page = 1; page <= source.PageCount; page++)
+                    {
+                        SavePages(source, Path.Combine(outDir, string.Format("{0}_{1} {2}", pdf.FileName, page, Path.GetExtension(src))), new[] { page });
+                        pdf.Progress = (int)((double)page / source.PageCount * 100);
+                    }
+                }
+            });
+        }
+
+        /// <summary>
+        /// 后台执行，成功返回 true
+        /// </summary>
+        private static Task<bool> RunInBackground(Action work)
+        {
             return Task.Run(() =>
             {
                 try
                 {
-                    using (var source = PdfReader.Open(src, PdfDocumentOpenMode.Import))
-                    {
-                        for (int page = 1; page <= source.PageCount; page++)
-                        {
-                            SavePages(source, Path.Combine(outDir, string.Format("{0}_{1} {2}", pdf.FileName, page, Path.GetExtension(src))), new[] { page });
-                            pdf.Progress = (int)((double)page / source.PageCount * 100);
-                        }
-                    }
+                    work();
                     return true;
                 }
                 catch (Exception)
@@ -150,50 +161,42 @@ namespace PDFConverter.Helper
         /// </summary>
         public static Task<bool> MergePDFFilesToMultiple(List<PdfFileDetail> files, string mergedPath, iTextSharp.text.Rectangle pageSize)
         {
-            return Task.Run(() =>
+            return RunInBackground(() =>
             {
-                try
+                using (var target = new PdfDocument())
                 {
-                    using (var target = new PdfDocument())
+                    foreach (var file in files)
                     {
-                        foreach (var file in files)
+                        if (pageSize == null)
                         {
-                            if (pageSize == null)
+                            using (var source = PdfReader.Open(file.FilePath, PdfDocumentOpenMode.Import))
                             {
-                                using (var source = PdfReader.Open(file.FilePath, PdfDocumentOpenMode.Import))
+                                foreach (PdfPage page in source.Pages)
                                 {
-                                    foreach (PdfPage page in source.Pages)
-                                    {
-                                        target.AddPage(page);
-                                    }
+                                    target.AddPage(page);
                                 }
                             }
-                            else
-                            {
-                                using (var form = XPdfForm.FromFile(file.FilePath))
-                                {
-                                    for (int page = 1; page <= form.PageCount; page++)
-                                    {
-                                        var sheet = target.AddPage();
-                                        sheet.Width = XUnit.FromPoint(pageSize.Width);
-                                        sheet.Height = XUnit.FromPoint(pageSize.Height);
-                                        form.PageNumber = page;
-                                        using (var graphics = XGraphics.FromPdfPage(sheet))
-                                        {
-                                            DrawFitted(graphics, form, new XRect(0, 0, pageSize.Width, pageSize.Height));
-                                        }
-                                    }
-                                }
-                            }
-                            file.Progress = 100;
                         }
-                        target.Save(mergedPath);
+                        else
+                        {
+                            using (var form = XPdfForm.FromFile(file.FilePath))
+                            {
+                                for (int page = 1; page <= form.PageCount; page++)
+                                {
+                                    var sheet = target.AddPage();
+                                    sheet.Width = XUnit.FromPoint(pageSize.Width);
+                                    sheet.Height = XUnit.FromPoint(pageSize.Height);
+                                    form.PageNumber = page;
+                                    using (var graphics = XGraphics.FromPdfPage(sheet))
+                                    {
+                                        DrawFitted(graphics, form, new XRect(0, 0, pageSize.Width, pageSize.Height));
+                                    }
+                                }
+                            }
+                        }
+                        file.Progress = 100;
                     }
-                    return true;
-                }
-                catch (Exception)
-                {
-                    return false;
+                    target.Save(mergedPath);
                 }
             });
         }
@@ -203,39 +206,31 @@ namespace PDFConverter.Helper
         /// </summary>
         public static Task<bool> MergePDFMultiplePagesToSingle(PdfFileDetail pdf, string mergedPath, int pagesPerSheet)
         {
-            return Task.Run(() =>
+            return RunInBackground(() =>
             {
-                try
+                using (var form = XPdfForm.FromFile(pdf.FilePath))
+                using (var target = new PdfDocument())
                 {
-                    using (var form = XPdfForm.FromFile(pdf.FilePath))
-                    using (var target = new PdfDocument())
+                    int columns = (int)Math.Ceiling(Math.Sqrt(pagesPerSheet));
+                    int rows = (int)Math.Ceiling((double)pagesPerSheet / columns);
+                    double width = form.PointWidth, height = form.PointHeight;
+                    for (int first = 1; first <= form.PageCount; first += pagesPerSheet)
                     {
-                        int columns = (int)Math.Ceiling(Math.Sqrt(pagesPerSheet));
-                        int rows = (int)Math.Ceiling((double)pagesPerSheet / columns);
-                        double width = form.PointWidth, height = form.PointHeight;
-                        for (int first = 1; first <= form.PageCount; first += pagesPerSheet)
+                        var sheet = target.AddPage();
+                        sheet.Width = XUnit.FromPoint(width);
+                        sheet.Height = XUnit.FromPoint(height);
+                        using (var graphics = XGraphics.FromPdfPage(sheet))
                         {
-                            var sheet = target.AddPage();
-                            sheet.Width = XUnit.FromPoint(width);
-                            sheet.Height = XUnit.FromPoint(height);
-                            using (var graphics = XGraphics.FromPdfPage(sheet))
+                            for (int i = 0; i < pagesPerSheet && first + i <= form.PageCount; i++)
                             {
-                                for (int i = 0; i < pagesPerSheet && first + i <= form.PageCount; i++)
-                                {
-                                    form.PageNumber = first + i;
-                                    var cell = new XRect(i % columns * width / columns, i / columns * height / rows, width / columns, height / rows);
-                                    DrawFitted(graphics, form, cell);
-                                }
+                                form.PageNumber = first + i;
+                                var cell = new XRect(i % columns * width / columns, i / columns * height / rows, width / columns, height / rows);
+                                DrawFitted(graphics, form, cell);
                             }
-                            pdf.Progress = (int)((double)Math.Min(first + pagesPerSheet - 1, form.PageCount) / form.PageCount * 100);
                         }
-                        target.Save(mergedPath);
+                        pdf.Progress = (int)((double)Math.Min(first + pagesPerSheet - 1, form.PageCount) / form.PageCount * 100);
                     }
-                    return true;
-                }
-                catch (Exception)
-                {
-                    return false;
+                    target.Save(mergedPath);
                 }
             });
         }

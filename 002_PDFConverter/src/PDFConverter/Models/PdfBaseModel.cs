@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using GalaSoft.MvvmLight;
@@ -73,6 +74,16 @@ namespace PDFConverter.Models
         public virtual void DeleteRowPdf(PdfFileDetail pdfFileDetail)
         {
             PdfFileDetails.Remove(pdfFileDetail);
+        }
+
+        /// <summary>
+        /// 取出右键菜单传入的PDF文件
+        /// </summary>
+        protected static string[] TakeAssociatePdfs()
+        {
+            var fileNames = App.AssociateFiles.Where(x => Path.GetExtension(x).ToLower() == ".pdf").ToArray();
+            App.ClearExeAction();
+            return fileNames;
         }
 
         /// <summary>
