@@ -163,7 +163,7 @@ namespace Tests
             var (decrypted, decryptFailure) = await Run(a => new PDFDecrypter(a), encrypted, null, "pdf", "pdf", folder, "s3cret");
             Assert.Null(decryptFailure);
             Assert.Equal(2, Pdfs.PageCount(decrypted));
-            Assert.Equal(2, File.ReadAllBytes(source).Length > 0 ? Pdfs.PageCount(source) : 0);
+            Assert.False(PDFConverter.Helper.PdfExtractorUtility.IsPasswordProtected(source));
         }
 
         [Fact]

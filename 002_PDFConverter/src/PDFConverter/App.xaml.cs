@@ -46,7 +46,8 @@ namespace PDFConverter
             DispatcherHelper.Initialize();
             SettingConfig.Instance.RecordLaunch();
             Locator = (ViewModelLocator)Resources["Locator"];
-            MainWindow = new MainWindow();
+            var main = Locator.Main; // 账号初始化先于各界面
+            MainWindow = new MainWindow { DataContext = main };
             MainWindow.Show();
             OpenAssociateFiles(AssociateFiles);
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using EasyPay.Utils;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using HandyControl.Controls;
@@ -49,6 +50,11 @@ namespace PDFConverter.ViewModel
         public PrintModel PrintModel { get; } = new PrintModel();
 
         /// <summary>
+        /// 打印范围选项（与 PdfDocumentControlView.Print 比较的语言文字）
+        /// </summary>
+        public string[] PrintTypes { get; } = { LanguageHelper.GetValue("Print_All"), LanguageHelper.GetValue("PrintSinglePage"), LanguageHelper.GetValue("PrintCopies") };
+
+        /// <summary>
         /// 当前打开的文档视图
         /// </summary>
         public PdfDocumentControlView DocumentView
@@ -70,6 +76,7 @@ namespace PDFConverter.ViewModel
             DocumentView = new PdfDocumentControlView(new PdfDocumentDataModel(filePath));
             CurrentPageIndex = 0;
             PrintModel.EndPage = DocumentView.totalPage;
+            PrintModel.PrintType = PrintModel.PrintType ?? PrintTypes[0];
             (arg.Paremeters.Count > 1 ? arg.Paremeters[1] as Action : null)?.Invoke();
         }
 
