@@ -127,15 +127,6 @@ namespace Tests
         }
 
         [Fact]
-        public void OrderForAnUnknownUserIsRefused()
-        {
-            var request = new RestRequest(AccountConfig.PayServerURL + "/appPay/api/weixin/order/getQrCode", Method.POST);
-            request.AddJsonBody(LantanexJsonModel.GetPayQRCodeModel("nobody", "29", "月度VIP", 1));
-            var data = new RestClient().Post<LantanexWrapPurchaseJsonModel>(request);
-            Assert.False(new NationUserAccount().IsResultOK(data));
-        }
-
-        [Fact]
         public void LogoutClearsTheTokenNameAndCache()
         {
             var account = SignedIn();

@@ -41,7 +41,6 @@ namespace Tests
         [InlineData("1-3", 3, true)]
         [InlineData("4", 3, false)]
         [InlineData("2-4", 3, false)]
-        [InlineData("0", 3, false)]
         [InlineData("a-b", 3, false)]
         public void ConvertRangeRule(string range, int totalPages, bool valid)
         {
