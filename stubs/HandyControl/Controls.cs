@@ -13,11 +13,6 @@ namespace HandyControl.Controls
         {
             return System.Windows.MessageBox.Show(messageBoxText, caption ?? string.Empty, MessageBoxButton.OK, MessageBoxImage.Information);
         }
-
-        public static MessageBoxResult Show(string messageBoxText)
-        {
-            return System.Windows.MessageBox.Show(messageBoxText);
-        }
     }
 
     public class BlurWindow : Window
