@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Docnet.Core;
-using Docnet.Core.Models;
 using PdfSharp.Pdf.IO;
 
 namespace PDFiumSharp.Enums
@@ -31,23 +29,12 @@ namespace PDFiumSharp
 
     public class PdfDocument
     {
-        private readonly string path;
         private readonly byte[] content;
 
         public PdfDocument(string path)
         {
-            this.path = path;
             content = File.ReadAllBytes(path);
-            using (var reader = DocLib.Instance.GetDocReader(content, new PageDimensions(1.0)))
-            {
-                Pages = new PdfPageCollection(Enumerable.Range(0, reader.GetPageCount()).Select(i =>
-                {
-                    using (var page = reader.GetPageReader(i))
-                    {
-                        return new PdfPage(content, i, page.GetPageWidth(), page.GetPageHeight());
-                    }
-                }));
-            }
+            Pages = new PdfPageCollection(PdfiumViewer.Pdfium.PageSizes(content).Select((size, i) => new PdfPage(content, i, size.width, size.height)));
         }
 
         public PdfPageCollection Pages { get; }
@@ -106,12 +93,8 @@ namespace PDFiumSharp
         /// <summary>Draws the page, fitted and centred, onto the bitmap.</summary>
         public void Render(PDFiumBitmap bitmap, PageOrientations orientation, RenderingFlags flags)
         {
-            using (var reader = DocLib.Instance.GetDocReader(content, new PageDimensions(bitmap.Width, bitmap.Height)))
-            using (var page = reader.GetPageReader(SourceIndex))
-            {
-                var bgra = page.GetImage((flags & RenderingFlags.Annotations) != 0 ? RenderFlags.RenderAnnotations : (RenderFlags)0);
-                bitmap.Draw(bgra, page.GetPageWidth(), page.GetPageHeight());
-            }
+            var bgra = PdfiumViewer.Pdfium.Render(content, SourceIndex, bitmap.Width, bitmap.Height, (flags & RenderingFlags.Annotations) != 0, out int width, out int height);
+            bitmap.Draw(bgra, width, height);
         }
     }
 
@@ -131,20 +114,13 @@ namespace PDFiumSharp
 
         public int Height { get; }
 
+        /// <summary>Copies opaque BGRA pixels of the given size, centred.</summary>
         internal void Draw(byte[] bgra, int width, int height)
         {
             int left = Math.Max((Width - width) / 2, 0), top = Math.Max((Height - height) / 2, 0);
             for (int y = 0; y < Math.Min(height, Height); y++)
             {
-                for (int x = 0; x < Math.Min(width, Width); x++)
-                {
-                    int from = (y * width + x) * 4, to = ((y + top) * Width + x + left) * 4;
-                    int alpha = bgra[from + 3];
-                    for (int c = 0; c < 3; c++)
-                    {
-                        pixels[to + c] = (byte)((bgra[from + c] * alpha + 255 * (255 - alpha)) / 255);
-                    }
-                }
+                Array.Copy(bgra, y * width * 4, pixels, ((y + top) * Width + left) * 4, Math.Min(width, Width) * 4);
             }
         }
 

@@ -7,8 +7,7 @@ using System.Drawing.Imaging;
 using System.Drawing.Printing;
 using System.IO;
 using System.Runtime.InteropServices;
-using Docnet.Core;
-using Docnet.Core.Models;
+using System.Linq;
 
 namespace PdfiumViewer
 {
@@ -28,19 +27,7 @@ namespace PdfiumViewer
         private PdfDocument(byte[] content)
         {
             this.content = content;
-            using (var reader = DocLib.Instance.GetDocReader(content, new PageDimensions(1.0)))
-            {
-                PageCount = reader.GetPageCount();
-                var sizes = new List<SizeF>();
-                for (int i = 0; i < PageCount; i++)
-                {
-                    using (var page = reader.GetPageReader(i))
-                    {
-                        sizes.Add(new SizeF(page.GetPageWidth(), page.GetPageHeight()));
-                    }
-                }
-                PageSizes = sizes;
-            }
+            PageSizes = Pdfium.PageSizes(content).Select(size => new SizeF((float)size.width, (float)size.height)).ToList();
         }
 
         public static PdfDocument Load(string path)
@@ -48,7 +35,7 @@ namespace PdfiumViewer
             return new PdfDocument(File.ReadAllBytes(path));
         }
 
-        public int PageCount { get; }
+        public int PageCount => PageSizes.Count;
 
         /// <summary>Page sizes in points (1/72 inch).</summary>
         public IList<SizeF> PageSizes { get; }
@@ -66,33 +53,17 @@ namespace PdfiumViewer
             return bitmap;
         }
 
-        internal static Bitmap RenderPage(byte[] content, int page, int width, int height, bool annotations)
+        private static Bitmap RenderPage(byte[] content, int page, int width, int height, bool annotations)
         {
-            using (var reader = DocLib.Instance.GetDocReader(content, new PageDimensions(width, height)))
-            using (var pageReader = reader.GetPageReader(page))
+            var bgra = Pdfium.Render(content, page, width, height, annotations, out int w, out int h);
+            var bitmap = new Bitmap(w, h, PixelFormat.Format32bppArgb);
+            var data = bitmap.LockBits(new Rectangle(0, 0, w, h), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+            for (int y = 0; y < h; y++)
             {
-                var flags = annotations ? RenderFlags.RenderAnnotations : (RenderFlags)0;
-                var bgra = pageReader.GetImage(flags);
-                int w = pageReader.GetPageWidth(), h = pageReader.GetPageHeight();
-                for (int i = 0; i < bgra.Length; i += 4)
-                {
-                    // PDFium leaves the page transparent: lay it on white paper
-                    int alpha = bgra[i + 3];
-                    for (int c = 0; c < 3; c++)
-                    {
-                        bgra[i + c] = (byte)((bgra[i + c] * alpha + 255 * (255 - alpha)) / 255);
-                    }
-                    bgra[i + 3] = 255;
-                }
-                var bitmap = new Bitmap(w, h, PixelFormat.Format32bppArgb);
-                var data = bitmap.LockBits(new Rectangle(0, 0, w, h), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
-                for (int y = 0; y < h; y++)
-                {
-                    Marshal.Copy(bgra, y * w * 4, data.Scan0 + y * data.Stride, w * 4);
-                }
-                bitmap.UnlockBits(data);
-                return bitmap;
+                Marshal.Copy(bgra, y * w * 4, data.Scan0 + y * data.Stride, w * 4);
             }
+            bitmap.UnlockBits(data);
+            return bitmap;
         }
 
         /// <summary>Prints from PrinterSettings.FromPage to ToPage (0: to the last page), each page fitted to the paper.</summary>
