@@ -41,6 +41,12 @@ namespace HandyControl.Controls
             VerticalContentAlignment = VerticalAlignment.Center;
         }
 
+        // ContentControl's template draws no Background: draw the mask here, over the whole host, so it also takes the clicks.
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            drawingContext.DrawRectangle(Background, null, new Rect(RenderSize));
+        }
+
         public static Dialog Show<T>(string token = "") where T : new()
         {
             return Show(new T(), token);

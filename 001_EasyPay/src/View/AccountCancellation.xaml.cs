@@ -13,6 +13,7 @@ namespace EasyPay.View
         public AccountCancellation()
         {
             InitializeComponent();
+            tbPhrase.Text = LanguageHelper.GetValue("AccountCancellationContent14");
         }
 
         private void DoCancellation(object sender, RoutedEventArgs e)

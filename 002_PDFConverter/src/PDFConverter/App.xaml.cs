@@ -55,7 +55,7 @@ namespace PDFConverter
         /// <summary>
         /// 右键菜单：第一个参数为功能类型，其后为文件；双击打开：单个 PDF 或 OFD 文件在预览中打开
         /// </summary>
-        private static void OpenAssociateFiles(string[] args)
+        internal static void OpenAssociateFiles(string[] args)
         {
             if (args.Length > 1 && Enum.TryParse(args[0], out ConvertType type))
             {
@@ -65,6 +65,7 @@ namespace PDFConverter
                     : type == ConvertType.PDFAddWatermark ? Locator.PDFAddWaterMark
                     : type == ConvertType.PDFEncrypt ? Locator.PDFEncrypt
                     : type == ConvertType.PDFDecrypt ? (ConvertViewModelBase)Locator.PDFDecrypt : null;
+                ((MainWindow)Current.MainWindow).SelectConvertTypeTab(type);
                 if (viewModel != null)
                 {
                     viewModel.RightKeyCmd.Execute(type);

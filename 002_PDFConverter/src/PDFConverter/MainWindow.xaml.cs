@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -16,6 +17,30 @@ namespace PDFConverter
         public MainWindow()
         {
             InitializeComponent();
+            // 拖入其它类型的文件时转换类型随之切换，页签跟随
+            App.Locator.ToPDFTaskViewModel.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(ConvertViewModelBase.ShowConvertType))
+                {
+                    SelectConvertTypeTab(App.Locator.ToPDFTaskViewModel.ShowConvertType, false);
+                }
+            };
+        }
+
+        /// <summary>
+        /// 选中功能类型对应的页签，selectOuter 时一并选中其外层页签
+        /// </summary>
+        public void SelectConvertTypeTab(ConvertType type, bool selectOuter = true)
+        {
+            foreach (var (outer, tabs) in new[] { (PdfToTab, PdfToTabs), (ToPdfTab, ToPdfTabs), (ToolsTab, ToolsTabs) })
+            {
+                var item = tabs.Items.OfType<TabItem>().FirstOrDefault(o => TabItemAttach.GetConvertType(o) == type);
+                if (item != null)
+                {
+                    item.IsSelected = true;
+                    outer.IsSelected |= selectOuter;
+                }
+            }
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)

@@ -23,6 +23,8 @@ namespace EasyPay.Model
 
         public string Price { get; set; }
 
+        public bool IsDiscounted => DisplayPrice != Price;
+
         public string StoreID{ get; set; }
 
         public bool IsRecommand{ get; set; }

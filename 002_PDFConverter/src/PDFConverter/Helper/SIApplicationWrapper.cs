@@ -24,5 +24,22 @@ namespace PDFConverter.Helper
             base.OnStartup(eventArgs);
             return false;
         }
+
+        protected override void OnStartupNextInstance(StartupNextInstanceEventArgs eventArgs)
+        {
+            //再次启动：唤起主窗口，新传入的文件走首次启动的路径
+            var args = eventArgs.CommandLine.ToArray();
+            App.Current.Dispatcher.Invoke(() =>
+            {
+                var window = App.Current.MainWindow;
+                if (window.WindowState == System.Windows.WindowState.Minimized)
+                {
+                    window.WindowState = System.Windows.WindowState.Normal;
+                }
+                window.Activate();
+                App.AssociateFiles = args;
+                App.OpenAssociateFiles(App.AssociateFiles);
+            });
+        }
     }
 }

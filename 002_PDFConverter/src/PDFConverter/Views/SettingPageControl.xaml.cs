@@ -67,6 +67,10 @@ namespace PDFConverter.Views
 
         private void LanguageCombox_Loaded(object sender, RoutedEventArgs e)
         {
+            if (this.LanguageCombox.ItemsSource != null)
+            {
+                return;
+            }
             List<CategoryInfo> categories = new List<CategoryInfo>();
             categories.Add(new CategoryInfo() { Name = "简体中文", Value = "zh-CN.xaml" });
             categories.Add(new CategoryInfo() { Name = "English", Value = "en-US.xaml" });
