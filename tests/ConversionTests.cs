@@ -83,12 +83,12 @@ namespace Tests
         [InlineData("doc")]
         public async Task PdfConvertsThroughTheServerKeepingItsText(string extension)
         {
-            var source = TextPdf("report.pdf", "First page text", "Second page text");
+            var source = TextPdf("报告.pdf", "First page text", "Second page text");
 
             var (target, failure) = await Run(a => new PDFConvertAPI(a), source, Macros.PDFConvertAPIURL, extension, extension, folder);
 
             Assert.Null(failure);
-            Assert.Equal(Path.Combine(folder, "report." + extension), target);
+            Assert.Equal(Path.Combine(folder, "报告." + extension), target);
             string text;
             if (extension == "doc")
             {
@@ -109,13 +109,13 @@ namespace Tests
         [Fact]
         public async Task DocxAndPngConvertToPdf()
         {
-            var docx = Path.Combine(folder, "letter.docx");
+            var docx = Path.Combine(folder, "信函.docx");
             using (var document = WordprocessingDocument.Create(docx, DocumentFormat.OpenXml.WordprocessingDocumentType.Document))
             {
                 document.AddMainDocumentPart().Document = new DocumentFormat.OpenXml.Wordprocessing.Document(new DocumentFormat.OpenXml.Wordprocessing.Body(
                     new DocumentFormat.OpenXml.Wordprocessing.Paragraph(new DocumentFormat.OpenXml.Wordprocessing.Run(new DocumentFormat.OpenXml.Wordprocessing.Text("Dear reader")))));
             }
-            var png = Path.Combine(folder, "dot.png");
+            var png = Path.Combine(folder, "图片.png");
             File.WriteAllBytes(png, Images.BmpToPng(Bmp(3, 2)));
 
             var (fromDocx, docxFailure) = await Run(a => new PDFConvertAPI(a), docx, Macros.ConvertToPDFAPIURL, ".docx", "pdf", folder);
@@ -183,7 +183,7 @@ namespace Tests
         [Fact]
         public async Task OfdPreviewConvertsToAPdf()
         {
-            var ofd = Path.Combine(folder, "invoice.ofd");
+            var ofd = Path.Combine(folder, "发票.ofd");
             using (var zip = ZipFile.Open(ofd, ZipArchiveMode.Create))
             using (var writer = new StreamWriter(zip.CreateEntry("Doc_0/Pages/Page_0/Content.xml").Open(), Encoding.UTF8))
             {

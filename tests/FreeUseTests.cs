@@ -22,6 +22,12 @@ namespace Tests
             Assert.Equal(9, Pdfs.PageCount(nine));
             Assert.Equal(three, LimitToastHelp.PDFSplitAndMerge(three, 5, true, true));
             Assert.Equal(3, Pdfs.PageCount(three));
+
+            // isCopy false, as ToPDFTaskViewModel cuts each non-VIP output: the output itself keeps five pages, no temp file stays beside it
+            var output = Pdfs.Make(Pdfs.NewFolder(), "output.pdf", 9);
+            Assert.Equal(output, LimitToastHelp.PDFSplitAndMerge(output, 5, false, false));
+            Assert.Equal(new[] { output }, Directory.GetFiles(Path.GetDirectoryName(output)));
+            Assert.Equal(5, Pdfs.PageCount(output));
         }
 
         [Fact]

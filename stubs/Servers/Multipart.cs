@@ -38,7 +38,8 @@ namespace Servers
                 var data = new byte[Math.Max(dataLength, 0)];
                 Array.Copy(body, dataStart, data, 0, data.Length);
                 var name = Regex.Match(headers, "name=\"?([^\";\r\n]+)\"?").Groups[1].Value;
-                var fileName = Regex.Match(headers, "filename\\*?=\"?(?:utf-8'')?([^\";\r\n]+)\"?", RegexOptions.IgnoreCase);
+                var fileName = Regex.Match(headers, "filename\\*=(?:utf-8'')?([^\";\r\n]+)", RegexOptions.IgnoreCase); // the UTF-8 name, when there
+                fileName = fileName.Success ? fileName : Regex.Match(headers, "filename=\"?([^\";\r\n]+)\"?", RegexOptions.IgnoreCase);
                 if (fileName.Success)
                 {
                     result.FileName = Uri.UnescapeDataString(fileName.Groups[1].Value);

@@ -230,6 +230,7 @@ namespace PDFConverter.LimitToast
             if (!isCopy)
             {
                 File.Copy(orgPath, orgFilePath, true);
+                File.Delete(orgPath);
             }
             else
             {

@@ -647,10 +647,9 @@ namespace PDFConverter.ViewModel
                 if (sender2.ExecuteState == ExecuteState.Succeed)
                 {
                     ConvertTaskSucceed(sender2);
-                }
 
                     //上传成功任务到图表
-                    if ((sender2.ExecuteState == ExecuteState.Succeed || sender2.ExecuteState == ExecuteState.Failed) && ConvertingQueue.Count == 0 && TaskQueue.Count == 0)
+                    if (ConvertingQueue.Count == 0 && TaskQueue.Count == 0)
                     {
                         float num = (float)(CompletedTasks.FindAll(delegate (ConvertTaskModel o)
                         {
@@ -661,6 +660,7 @@ namespace PDFConverter.ViewModel
 
                         CompletedTasks.Clear();
                     }
+                }
 
                 if (sender2.ExecuteState == ExecuteState.Failed)
                 {

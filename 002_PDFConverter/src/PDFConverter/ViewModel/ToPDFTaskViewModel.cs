@@ -569,9 +569,9 @@ namespace PDFConverter.ViewModel
                             startPageNumber = endPageNumber;
                             endPageNumber = temp + 0;
                         }
-                        if ((endPageNumber - startPageNumber > 5) && !SettingService.Instance.IsVip)
+                        if ((endPageNumber - startPageNumber > 4) && !SettingService.Instance.IsVip)
                         {
-                            endPageNumber = startPageNumber + 5;
+                            endPageNumber = startPageNumber + 4;
                         }
 
                         PdfExtractorUtility.ExtractPages(outFilePath, newFilePath,

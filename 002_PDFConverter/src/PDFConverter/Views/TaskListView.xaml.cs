@@ -13,6 +13,9 @@ namespace PDFConverter.Views
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
             "ItemsSource", typeof(IEnumerable), typeof(TaskListView));
 
+        public static readonly DependencyProperty RangeCellProperty = DependencyProperty.Register(
+            "RangeCell", typeof(DataTemplate), typeof(TaskListView));
+
         public TaskListView()
         {
             InitializeComponent();
@@ -22,6 +25,15 @@ namespace PDFConverter.Views
         {
             get => (IEnumerable)GetValue(ItemsSourceProperty);
             set => SetValue(ItemsSourceProperty, value);
+        }
+
+        /// <summary>
+        /// 每行的页码范围或密码单元格（各列表不同，为空时不显示）
+        /// </summary>
+        public DataTemplate RangeCell
+        {
+            get => (DataTemplate)GetValue(RangeCellProperty);
+            set => SetValue(RangeCellProperty, value);
         }
 
         private void Root_Drop(object sender, DragEventArgs e)
