@@ -65,6 +65,8 @@ namespace Tests
             Assert.True(await PdfExtractorUtility.MergePDFMultiplePagesToSingle(pdf, merged, 4));
 
             Assert.Equal(new double[] { 201, 201 }, Pdfs.PageWidths(merged));
+            // 0 typed into the pages-per-sheet box ends, with false
+            Assert.False(await PdfExtractorUtility.MergePDFMultiplePagesToSingle(pdf, merged, 0).WaitAsync(System.TimeSpan.FromSeconds(30)));
         }
 
         [Fact]

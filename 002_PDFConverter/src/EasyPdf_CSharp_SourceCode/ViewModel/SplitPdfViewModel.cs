@@ -145,6 +145,7 @@ namespace PDFConverter.ViewModel
             {
                 GoogleAnalysis.Shared.AnalysisServices.SendDataBuriedPoint("PDF-PDF拆分-选择文件");
                 GoogleAnalysis.Shared.AnalysisServices.SendDataBuriedPoint("使用PDF拆分功能");
+                Clear();
                 FilePath = fileNames.First();
                 await GetFileDetailsInfo(new string[] { fileNames.First() });
                 await ConvertToImages(fileNames.First());
@@ -207,7 +208,7 @@ namespace PDFConverter.ViewModel
             {
                 GoogleAnalysis.Shared.AnalysisServices.SendDataBuriedPoint("PDF-PDF拆分-选择文件");
                 GoogleAnalysis.Shared.AnalysisServices.SendDataBuriedPoint("使用PDF拆分功能");
-                PdfPageInfos.Clear();
+                Clear();
 
                 if (await GetFileDetailsInfo(new string[] { openFileDialog.FileName }))
                 {

@@ -34,7 +34,7 @@ namespace PDFConverter.ViewModel
         /// <summary>
         /// 多个合并成一个
         /// </summary>
-        private bool isMultipleIntoOne;
+        private bool isMultipleIntoOne = true;
 
         /// <summary>
         /// 多页合并成一页

@@ -206,6 +206,10 @@ namespace PDFConverter.Helper
         /// </summary>
         public static Task<bool> MergePDFMultiplePagesToSingle(PdfFileDetail pdf, string mergedPath, int pagesPerSheet)
         {
+            if (pagesPerSheet < 1)
+            {
+                return Task.FromResult(false);
+            }
             return RunInBackground(() =>
             {
                 using (var form = XPdfForm.FromFile(pdf.FilePath))

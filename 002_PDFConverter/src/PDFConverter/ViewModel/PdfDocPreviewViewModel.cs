@@ -4,6 +4,9 @@ using EasyPay.Utils;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using HandyControl.Controls;
+using PDFConverter.Enums;
+using PDFConverter.Helper;
+using PDFConverter.LimitToast;
 using PDFConverter.Models;
 using PDFConverter.Views.ControlViews;
 
@@ -26,9 +29,17 @@ namespace PDFConverter.ViewModel
             NextPageCmd = new RelayCommand(() => GoToPage(documentView?.GetNextPageIndex(CurrentPageIndex, documentView.totalPage) ?? -1));
             ShowPrintDialogCmd = new RelayCommand(() => ShowDialog(new PrintDialogControlView()));
             ShowSaveDialogCmd = new RelayCommand(() => ShowDialog(new SaveDialogControlView()));
-            PrintCmd = new RelayCommand(() => { CloseDialog(); documentView?.Print(PrintModel); });
-            SaveCmd = new RelayCommand(() => { CloseDialog(); documentView?.Save(); });
-            SaveAsCmd = new RelayCommand(() => { CloseDialog(); documentView?.SaveAs(); });
+            PrintCmd = new RelayCommand(() =>
+            {
+                CloseDialog();
+                if (PrintModel.PrintType == PrintTypes[1]) // 当前页
+                {
+                    PrintModel.StartPage = CurrentPageIndex + 1;
+                }
+                documentView?.Print(PrintModel);
+            });
+            SaveCmd = new RelayCommand(() => { CloseDialog(); if (CanSave()) documentView?.Save(); });
+            SaveAsCmd = new RelayCommand(() => { CloseDialog(); if (CanSave()) documentView?.SaveAs(); });
             CancelDialogCmd = new RelayCommand(CloseDialog);
         }
 
@@ -74,6 +85,8 @@ namespace PDFConverter.ViewModel
         {
             var filePath = (string)arg.Paremeters[0];
             DocumentView = new PdfDocumentControlView(new PdfDocumentDataModel(filePath));
+            // 当前页跟随显示的页（缩略图的选择：单击缩略图、滚动、翻页）
+            DocumentView.PageThumbListBox.SelectionChanged += (s, e) => CurrentPageIndex = Math.Max(0, ((System.Windows.Controls.ListBox)s).SelectedIndex);
             CurrentPageIndex = 0;
             PrintModel.EndPage = DocumentView.totalPage;
             PrintModel.PrintType = PrintModel.PrintType ?? PrintTypes[0];
@@ -89,6 +102,18 @@ namespace PDFConverter.ViewModel
             CurrentPageIndex = pageIndex;
             DocumentView.PageListBox.ScrollIntoView(DocumentView.PageListBox.Items[pageIndex]);
             DocumentView.PageThumbListBox.SelectedIndex = pageIndex;
+        }
+
+        /// <summary>
+        /// 保存是会员功能：非会员显示升级提示，不保存
+        /// </summary>
+        private static bool CanSave()
+        {
+            if (!SettingService.Instance.IsVip)
+            {
+                _ = LimitToastHelp.ShowLimitToastAsync("文件预览", ConvertType.PDFPreview, false, false);
+            }
+            return SettingService.Instance.IsVip;
         }
 
         private void ShowDialog(FrameworkElement content)

@@ -79,6 +79,7 @@ namespace PDFConverter.ViewModel
                 GoogleAnalysis.Shared.AnalysisServices.SendDataBuriedPoint("PDF-PDF提取页面-选择文件");
                 GoogleAnalysis.Shared.AnalysisServices.SendDataBuriedPoint("使用PDF提取页面功能");
 
+                Clear();
                 this.FilePath = fileNames.First();
                 FileInfo info = new FileInfo(this.FilePath);
                 if (info.Length > 2097152L && !SettingService.Instance.IsVip)
@@ -121,6 +122,7 @@ namespace PDFConverter.ViewModel
                 NetPowAnalysisManager.TrackCustomEventReport(eventName, "", eventActionType, "结束");
                 GoogleAnalysis.Shared.AnalysisServices.SendDataBuriedPoint("PDF-PDF提取页面-选择文件");
                 GoogleAnalysis.Shared.AnalysisServices.SendDataBuriedPoint("使用PDF提取页面功能");
+                Clear();
                 this.FilePath = fileNames.First();
                 FileInfo info = new FileInfo(this.FilePath);
                 if (info.Length > 2097152L && !SettingService.Instance.IsVip)

@@ -84,6 +84,7 @@ namespace PDFConverter.ViewModel
 				NetPowAnalysisManager.TrackCustomEventReport(eventName, "", eventActionType, "结束");
 				AnalysisServices.SendDataBuriedPoint("PDF-PDF删除页面-选择文件");
 				AnalysisServices.SendDataBuriedPoint("使用PDF删除页面功能");
+				Clear();
 				FilePath = fileNames.First();
 				FileInfo fileInfo = new FileInfo(FilePath);
 				if (fileInfo.Length > 2097152L && !SettingService.Instance.IsVip)
@@ -123,6 +124,7 @@ namespace PDFConverter.ViewModel
 				NetPowAnalysisManager.TrackCustomEventReport(eventName, "", eventActionType, "结束");
 				AnalysisServices.SendDataBuriedPoint("PDF-PDF删除页面-选择文件");
 				AnalysisServices.SendDataBuriedPoint("使用PDF删除页面功能");
+				Clear();
 				FilePath = fileNames.First();
 				FileInfo fileInfo = new FileInfo(FilePath);
 				if (!SettingService.Instance.IsVip&&fileInfo.Length > 2097152L && !SettingService.Instance.IsVip)

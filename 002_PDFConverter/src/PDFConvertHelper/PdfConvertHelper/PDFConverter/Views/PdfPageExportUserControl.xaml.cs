@@ -38,6 +38,7 @@ namespace PDFConverter.Views
             else
             {
                 TxtPageIndex.Text = string.Empty;
+                App.Locator.PDFPageExport.PdfPageSelectIndex = null;
             }
         }
         /// <summary>

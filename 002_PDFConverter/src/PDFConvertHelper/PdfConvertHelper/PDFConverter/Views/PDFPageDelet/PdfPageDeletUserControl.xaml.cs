@@ -39,6 +39,7 @@ namespace PDFConverter.Views
             else
             {
                 TxtPageIndex.Text = string.Empty;
+                App.Locator.PDFPageDelet.PdfPageSelectIndex = null;
             }
         }
         /// <summary>
