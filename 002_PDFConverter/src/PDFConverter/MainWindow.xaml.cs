@@ -37,7 +37,7 @@ namespace PDFConverter
                 var item = tabs.Items.OfType<TabItem>().FirstOrDefault(o => TabItemAttach.GetConvertType(o) == type);
                 if (item != null)
                 {
-                    item.IsSelected = true;
+                    tabs.SelectedItem = item;
                     outer.IsSelected |= selectOuter;
                 }
             }
