@@ -79,8 +79,8 @@ namespace EasyPay
             request.OnBeforeDeserialization = resp => { resp.ContentType = "application/json"; };
             var wechat = restClient.Get<EasyPay.JsonModel.WechatLoginJsonModel>(request);
             var key = wechat.Data;
-            userKey = key.openid;
-            return true;
+            userKey = key?.openid;
+            return !string.IsNullOrEmpty(userKey);
         }
 
         public override Task<bool> UserLoginAsync()

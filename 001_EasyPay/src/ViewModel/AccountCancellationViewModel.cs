@@ -76,12 +76,14 @@ namespace EasyPay.ViewModel
                     if(userAccount.IsResultOK(res))
                     {
                         UserAccountHelper.DefaultAccount?.UserLogoutAsync();
+                        this.CloseAction?.Invoke();
+                        return;
                     }
                 }
                 catch (Exception)
                 {
                 }
-                this.CloseAction?.Invoke();
+                MessageBox.Show("注销失败，账号仍然存在，请稍后重试");
             }
 
         }

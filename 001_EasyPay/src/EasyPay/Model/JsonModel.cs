@@ -74,7 +74,7 @@ namespace EasyPay.JsonModel
 
         public string GetTimeStamp()
         {
-            string timeStamp = Convert.ToInt64((DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds).ToString();
+            string timeStamp = Convert.ToInt64((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds).ToString();
             return timeStamp;
         }
 

@@ -53,7 +53,7 @@ namespace EasyPay.Utils
             {
                 dict = Application.LoadComponent(new Uri("/Resources/en.xaml", UriKind.Relative)) as ResourceDictionary;
             }
-
+            Application.Current.Resources.MergedDictionaries.Add(dict);
         }
         public static string GetValue(string key)
         {

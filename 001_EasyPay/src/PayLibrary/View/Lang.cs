@@ -56,7 +56,7 @@ namespace EasyPay.View
                 var r = Application.GetResourceStream(new Uri("Resources/Globalization/" + name + ".txt", UriKind.Relative));
 
                 res = new Dictionary<string, string>();
-                StreamReader reader = new StreamReader(r.Stream);
+                using StreamReader reader = new StreamReader(r.Stream);
 
                 while (!reader.EndOfStream)
                 {
@@ -64,7 +64,7 @@ namespace EasyPay.View
 
                     if (!string.IsNullOrEmpty(str) && str.Contains(","))
                     {
-                        var tmp = str.Split(',').ToArray();
+                        var tmp = str.Split(new[] { ',' }, 2).ToArray();
 
                         res.Add(tmp[0], tmp[1]);
                     }
