@@ -221,7 +221,7 @@ namespace PDFConverter.Views
 
         private void BlurWindow_Closed(object sender, EventArgs e)
         {
-            ViewModel.CurrentDocument.Close();
+            ViewModel.CurrentDocument?.Close();
         }
     }
 }

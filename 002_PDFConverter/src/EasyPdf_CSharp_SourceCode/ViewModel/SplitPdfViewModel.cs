@@ -27,6 +27,7 @@ namespace PDFConverter.ViewModel
             set { pdfPageInfos = value; }
         }
         ManualResetEvent resetEvent = new ManualResetEvent(true);
+        private readonly object documentLock = new object();
 
         private CancellationTokenSource tokenSource;
 
@@ -116,7 +117,10 @@ namespace PDFConverter.ViewModel
             PdfFileDetails.Clear();
             PdfPageInfos.Clear();
             tokenSource?.Cancel();
-            CurrentDocument?.Dispose();
+            lock (documentLock)
+            {
+                CurrentDocument?.Dispose();
+            }
             IsEnableStart = false;
         }
 
@@ -160,15 +164,28 @@ namespace PDFConverter.ViewModel
             {
                 resetEvent.WaitOne();
                 var doc = PdfiumViewer.PdfDocument.Load(fileName);
-                CurrentDocument = doc;
-                int dpi = 96;
-                for (int i = 0; i < doc.PageCount; i++)
+                lock (documentLock)
                 {
                     if (token.IsCancellationRequested)
                     {
-                        break;
+                        doc.Dispose();
+                        return;
                     }
-                    using (System.Drawing.Image image = doc.Render(i, dpi, dpi, PdfiumViewer.PdfRenderFlags.CorrectFromDpi))
+                    CurrentDocument = doc;
+                }
+                int dpi = 96;
+                for (int i = 0; i < doc.PageCount; i++)
+                {
+                    System.Drawing.Image rendered;
+                    lock (documentLock)
+                    {
+                        if (token.IsCancellationRequested)
+                        {
+                            break;
+                        }
+                        rendered = doc.Render(i, dpi, dpi, PdfiumViewer.PdfRenderFlags.CorrectFromDpi);
+                    }
+                    using (System.Drawing.Image image = rendered)
                     {
                         Application.Current?.Dispatcher.Invoke(() =>
                         {
@@ -193,7 +210,10 @@ namespace PDFConverter.ViewModel
             PdfFileDetails.Remove(pdfFileDetail);
             PdfPageInfos.Clear();
             this.tokenSource.Cancel();
-            CurrentDocument?.Dispose();
+            lock (documentLock)
+            {
+                CurrentDocument?.Dispose();
+            }
         }
         /// <summary>
         /// 加载pdf文件

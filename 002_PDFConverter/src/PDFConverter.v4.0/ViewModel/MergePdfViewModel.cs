@@ -248,7 +248,7 @@ namespace PDFConverter.ViewModel
                         {
                             rectangle = PdfExtractorUtility.GetPdfRectangle(pdfFiles.First().FilePath);
                         }
-                        string mergedPath = Path.Combine(OutPath, string.Format("{0}_{1}.pdf", System.Windows.Application.Current.Resources["Merged"], DateTime.Now.ToString("yyyyMMdd hhmmss")));
+                        string mergedPath = Path.Combine(OutPath, string.Format("{0}_{1}.pdf", System.Windows.Application.Current.Resources["Merged"], DateTime.Now.ToString("yyyyMMdd HHmmss")));
                         if (await PdfExtractorUtility.MergePDFFilesToMultiple(pdfFiles, mergedPath, rectangle))
                         {
                             OpenSuccessInfoWindow();

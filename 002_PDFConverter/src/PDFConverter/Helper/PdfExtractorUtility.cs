@@ -46,7 +46,7 @@ namespace PDFConverter.Helper
                 }
                 return null;
             }
-            catch (Exception)
+            catch (Exception ex) when (!(ex is IOException || ex is UnauthorizedAccessException))
             {
                 try
                 {

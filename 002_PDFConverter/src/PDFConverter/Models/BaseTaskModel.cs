@@ -248,7 +248,7 @@ namespace PDFConverter.Models
         {
             if (string.IsNullOrEmpty(sourcePath))
             {
-                throw new ArgumentNullException(sourcePath);
+                throw new ArgumentNullException(nameof(sourcePath));
             }
             
             SourcePath = sourcePath;

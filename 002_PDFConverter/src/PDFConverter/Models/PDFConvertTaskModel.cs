@@ -60,7 +60,7 @@ namespace PDFConverter.Models
                 string dstPath = Path.Combine(directory, withoutExtension);
                 if (Directory.Exists(dstPath))
                 {
-                    Directory.Delete(dstPath,true);
+                    dstPath += "_" + DateTime.Now.ToString("HH_mm_ss");
                 }    
                 Directory.CreateDirectory(dstPath);
                 return dstPath;

@@ -17,7 +17,7 @@ namespace PDFConverter.Models
         protected PdfBaseModel()
         {
             LoadPdfCommand = new RelayCommand(LoadPdf);
-            ClearPdfListCommand = new RelayCommand(() => PdfFileDetails.Clear());
+            ClearPdfListCommand = new RelayCommand(() => { PdfFileDetails.Clear(); IsEnableStart = false; });
             DeleteRowPdfCommand = new RelayCommand<PdfFileDetail>(DeleteRowPdf);
         }
 

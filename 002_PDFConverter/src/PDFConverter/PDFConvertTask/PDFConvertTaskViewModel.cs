@@ -269,7 +269,7 @@ namespace PDFConverter.ViewModel
                         if (res)
                         {
                             ShowPasswordInputWindow(fileInfo);
-                            return;
+                            continue;
                         }
                         else
                         {
@@ -307,7 +307,7 @@ namespace PDFConverter.ViewModel
                     if (res)
                     {
                         ShowPasswordInputWindow(fileInfo);
-                        return;
+                        continue;
                     }
                     else
                     {
@@ -671,7 +671,7 @@ namespace PDFConverter.ViewModel
             }
         }
 
-        public async Task PDFExtractPagesAsync(ConvertTaskModel convertTaskModel, List<int> PdfPageSelectIndex)
+        public async Task<bool> PDFExtractPagesAsync(ConvertTaskModel convertTaskModel, List<int> PdfPageSelectIndex)
         {
             bool res = false;
             string sourceFilePath = convertTaskModel.SourcePath;
@@ -684,13 +684,13 @@ namespace PDFConverter.ViewModel
             if (File.Exists(convertTaskModel.SourcePath) == false)
             {
                 MessageBox.Show("找不到" + fileNameOnly + "文件");
-                return;
+                return false;
             }
             await Task.Run(() =>
             {
                 try
                 {
-                    if (PdfPageSelectIndex == null || PdfPageSelectIndex.Count < 0)
+                    if (PdfPageSelectIndex == null || PdfPageSelectIndex.Count <= 0)
                     {
                         return;
                     }
@@ -706,6 +706,7 @@ namespace PDFConverter.ViewModel
                     res = false;
                 }
             });
+            return res;
         }
 
         public async Task ShowLimitToastRuleAsync(string eventName,ConvertType converEnumType,string eventLocation,string eventActionType,ConvertTaskModel convertTaskModel,bool isAll)

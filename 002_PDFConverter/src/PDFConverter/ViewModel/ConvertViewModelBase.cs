@@ -212,7 +212,7 @@ namespace PDFConverter.ViewModel
             {
                 while (true)
                 {
-                    if (ConvertingQueue.Count >= MaxConcurrentTaskCount)
+                    while (ConvertingQueue.Count >= MaxConcurrentTaskCount)
                     {
                         WaitHandle.WaitOne(); //wait for set or Close     
                     }
@@ -230,7 +230,7 @@ namespace PDFConverter.ViewModel
 
                     if (bl)
                     {
-                        ConvertingQueue.Add(nextTask);
+                        lock (LockObj) ConvertingQueue.Add(nextTask);
                         nextTask.Execute();
                     }
                     else //没有任何任务的时候进入睡眠状态（有任务时唤醒）
@@ -285,7 +285,7 @@ namespace PDFConverter.ViewModel
                      taskModel.LoadState != LoadState.Loading)
                 {
                     CurrentList.Remove(taskModel);
-                    TaskQueue.Remove(taskModel);
+                    lock (LockObj) TaskQueue.Remove(taskModel);
                     taskModel.PropertyChanged -= ConvertTaskModel_PropertyChanged;
                 }
             });
@@ -294,6 +294,7 @@ namespace PDFConverter.ViewModel
             StartAllConvertCmd.RaiseCanExecuteChanged();
             RaisePropertyChanged(nameof(IsAllSelected));
             RaisePropertyChanged(nameof(SelectedCount));
+            RaisePropertyChanged(nameof(IsDisplayGuidance));
         }
 
         /// <summary>
@@ -334,7 +335,7 @@ namespace PDFConverter.ViewModel
                 if (taskModel.ExecuteState == ExecuteState.Prepared && taskModel.Selected)
                 {
                     taskModel.Wait();
-                    TaskQueue.Enqueue(taskModel);
+                    lock (LockObj) TaskQueue.Enqueue(taskModel);
                     WaitHandle.Set();
                 }
             });
@@ -430,13 +431,14 @@ namespace PDFConverter.ViewModel
                 CurrentList.Remove(convertTaskModel);
             }
 
-            TaskQueue.Remove(convertTaskModel);
+            lock (LockObj) TaskQueue.Remove(convertTaskModel);
             WaitHandle.Set();
             SelectAllCmd.RaiseCanExecuteChanged();
             ClearAllTaskCmd.RaiseCanExecuteChanged();
             StartAllConvertCmd.RaiseCanExecuteChanged();
             RaisePropertyChanged(nameof(IsAllSelected));
             RaisePropertyChanged(nameof(SelectedCount));
+            RaisePropertyChanged(nameof(IsDisplayGuidance));
             NetPowAnalysisManager.TrackCustomEventReport(mod, location, @event, "");
         }
 
@@ -455,7 +457,7 @@ namespace PDFConverter.ViewModel
         protected virtual void StartConvert(ConvertTaskModel taskModel)
         {
             taskModel.Wait();
-            TaskQueue.Enqueue(taskModel);
+            lock (LockObj) TaskQueue.Enqueue(taskModel);
             WaitHandle.Set();
         }
 
@@ -474,7 +476,7 @@ namespace PDFConverter.ViewModel
         protected virtual void Retry(ConvertTaskModel taskModel)
         {
             taskModel.Wait();
-            TaskQueue.Enqueue(taskModel);
+            lock (LockObj) TaskQueue.Enqueue(taskModel);
             WaitHandle.Set();
         }
 
@@ -638,8 +640,11 @@ namespace PDFConverter.ViewModel
             {
                 if (sender2.ExecuteState == ExecuteState.Succeed || sender2.ExecuteState == ExecuteState.Failed)
                 {
-                    CompletedTasks.Add(sender2);
-                    ConvertingQueue.Remove(sender2);
+                    lock (LockObj)
+                    {
+                        CompletedTasks.Add(sender2);
+                        ConvertingQueue.Remove(sender2);
+                    }
                     // 继续允许添加任务
                     WaitHandle.Set();
                 }

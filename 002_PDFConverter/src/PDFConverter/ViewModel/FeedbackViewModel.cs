@@ -62,7 +62,7 @@ namespace PDFConverter.ViewModel
                 feedbackWindow.Close();
                 return;
             }
-            HandyControl.Controls.MessageBox.Success("提交失败，请稍后重试");
+            System.Windows.MessageBox.Show("提交失败，请稍后重试");
         }
     }
 }

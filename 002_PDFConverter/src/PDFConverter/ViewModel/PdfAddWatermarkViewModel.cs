@@ -325,7 +325,7 @@ namespace PDFConverter.ViewModel
                 FileInfo fileInfo = new FileInfo(fileName);
 
                 var isVip = SettingService.Instance.IsVip;
-                if (fileInfo.Length > 2 * 1024 * 1024 && !isVip)
+                if (fileInfo.Exists && fileInfo.Extension.Equals(".pdf", StringComparison.OrdinalIgnoreCase) && fileInfo.Length > 2 * 1024 * 1024 && !isVip)
                 {
                     LimitToastHelp.ShowLimitToastAsync(eventName, ConvertType.PDFAddWatermark, true, false);
                     return;
@@ -336,7 +336,7 @@ namespace PDFConverter.ViewModel
                     if (PdfExtractorUtility.IsPasswordProtected(fileInfo.FullName))
                     {
                         ShowPasswordInputWindow(fileInfo);
-                        return;
+                        continue;
                     }
                     GenerateNewTask(fileInfo);
                 }
@@ -385,7 +385,7 @@ namespace PDFConverter.ViewModel
                     {
 
                         ShowPasswordInputWindow(fileInfo);
-                        return;
+                        continue;
                     }
                     GenerateNewTask(fileInfo);
                 }

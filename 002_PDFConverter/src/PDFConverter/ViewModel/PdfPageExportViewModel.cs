@@ -59,6 +59,7 @@ namespace PDFConverter.ViewModel
 
         
         private ManualResetEvent resetEvent = new ManualResetEvent(true);
+        private readonly object documentLock = new object();
 
         public PdfPageExportViewModel()
         {
@@ -227,7 +228,11 @@ namespace PDFConverter.ViewModel
             PdfFileDetails.Remove(pdfFileDetail);
             PdfPageInfos.Clear();
             tokenSource.Cancel();
-            CurrentDocument?.Close();
+            lock (documentLock)
+            {
+                CurrentDocument?.Close();
+                CurrentDocument = null;
+            }
             IsEnableStart = false;
         }
 
@@ -236,7 +241,11 @@ namespace PDFConverter.ViewModel
             PdfFileDetails?.Clear();
             PdfPageInfos?.Clear();
             tokenSource?.Cancel();
-            CurrentDocument?.Close();
+            lock (documentLock)
+            {
+                CurrentDocument?.Close();
+                CurrentDocument = null;
+            }
             IsEnableStart = false;
         }
         public override async void LoadPdf()
@@ -374,8 +383,11 @@ namespace PDFConverter.ViewModel
             {
                 resetEvent.WaitOne();
                 PDFiumSharp.PdfDocument doc = new PDFiumSharp.PdfDocument(fileName);
-                CurrentDocument?.Close();
-                CurrentDocument = doc;
+                lock (documentLock)
+                {
+                    CurrentDocument?.Close();
+                    CurrentDocument = doc;
+                }
                 for (int i = 0; i < doc.Pages.Count; i++)
                 {
                     if (token.IsCancellationRequested)
@@ -420,10 +432,14 @@ namespace PDFConverter.ViewModel
         {
             await Task.Run(() =>
             {
-                PDFiumSharp.PdfPage page = CurrentDocument.Pages[pageIndex - 1];
                 using (var bitmap = new PDFiumBitmap(100, 140, true))
                 {
-                    page.Render(bitmap, PageOrientations.Normal, RenderingFlags.None);
+                    lock (documentLock)
+                    {
+                        if (CurrentDocument == null || pageIndex > CurrentDocument.Pages.Count) return;
+                        PDFiumSharp.PdfPage page = CurrentDocument.Pages[pageIndex - 1];
+                        page.Render(bitmap, PageOrientations.Normal, RenderingFlags.None);
+                    }
                     var pageInfo = pdfPageInfos[pageIndex - 1];
                     Application.Current?.Dispatcher.Invoke(() =>
                     {

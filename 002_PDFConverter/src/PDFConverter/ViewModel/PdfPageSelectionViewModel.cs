@@ -164,7 +164,7 @@ namespace PDFConverter.ViewModel
                             if (int.TryParse(oerations[0], out pageNumber))
                             {
                                 int pageIndex = (pageNumber > PdfPageInfos.Count) ? PdfPageInfos.Count : pageNumber;
-                                if (PdfPageInfos[pageIndex - 1] != null)
+                                if (pageIndex > 0 && PdfPageInfos[pageIndex - 1] != null)
                                 {
                                     PdfPageInfos[pageIndex - 1].IsChecked = true;
                                 }
@@ -176,9 +176,9 @@ namespace PDFConverter.ViewModel
                             int endIndex;
                             if (int.TryParse(oerations[0], out startIndex) && int.TryParse(oerations[1], out endIndex))
                             {
-                                for (int i = startIndex; i <= endIndex; i++)
+                                for (int i = startIndex; i <= endIndex && i <= PdfPageInfos.Count; i++)
                                 {
-                                    if (i <= PdfPageInfos.Count)
+                                    if (i > 0)
                                     {
                                         PdfPageInfos[i - 1].IsChecked = true;
                                     }
@@ -190,13 +190,13 @@ namespace PDFConverter.ViewModel
             }
         }
         CancellationTokenSource tokenSource;
-        public Task ConvertToImages(string fileName)
+        public async Task ConvertToImages(string fileName)
         {
             try
             {
                 tokenSource = new CancellationTokenSource();
                 CancellationToken token = tokenSource.Token;
-                return Task.Run(() =>
+                await Task.Run(() =>
                 {
                     resetEvent.WaitOne();
                     var document = new PDFiumSharp.PdfDocument(fileName);
@@ -256,7 +256,10 @@ namespace PDFConverter.ViewModel
                         using (Stream stream = bitmap.AsBmpStream())
                         using (System.Drawing.Image immage = System.Drawing.Image.FromStream(stream))
                         {
-                            pageInfo.PageImage = immage.GetThumbnailImage(100, 140, null, IntPtr.Zero).ToBitmapImage();
+                            using (System.Drawing.Image thumbnail = immage.GetThumbnailImage(100, 140, null, IntPtr.Zero))
+                            {
+                                pageInfo.PageImage = thumbnail.ToBitmapImage();
+                            }
 
                         }
                     });

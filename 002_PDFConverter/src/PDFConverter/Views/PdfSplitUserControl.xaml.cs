@@ -89,7 +89,10 @@ namespace PDFConverter.Views
                 foreach (var item in LstPdfImage.Items)
                 {
                     var listBoxItem = LstPdfImage.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
-                    listBoxItem.IsSelected = false;
+                    if (listBoxItem != null)
+                    {
+                        listBoxItem.IsSelected = false;
+                    }
                 }
                 TextBox textBox = (sender as TextBox);
                 if (!string.IsNullOrWhiteSpace(textBox.Text))
@@ -114,7 +117,7 @@ namespace PDFConverter.Views
                         {
                             if (results.Count() == 2 && int.TryParse(results[0], out int s1) && int.TryParse(results[1], out int s2))
                             {
-                                for (var i = s1; i <= s2; i++)
+                                for (var i = s1; i <= s2 && i <= LstPdfImage.Items.Count; i++)
                                 {
                                     if (i <= LstPdfImage.Items.Count)
                                     {

@@ -267,7 +267,7 @@ namespace PDFConverter.Models.Progress
 
             string res = string.Empty;
 
-            var extension = Path.GetExtension(SourcePath);
+            var extension = Path.GetExtension(SourcePath).ToLower();
             switch (extension)
             {
                 case ".pdf":

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 using PDFConverter.Extension;
+using PDFConverter.Models;
 
 namespace PDFConverter.Views.ControlViews
 {
@@ -10,9 +11,14 @@ namespace PDFConverter.Views.ControlViews
     /// </summary>
     public class PageImageConverter : IValueConverter
     {
+        /// <summary>
+        /// 所在预览视图的文档
+        /// </summary>
+        public PdfDocumentDataModel DataModel { get; set; }
+
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var document = PdfDocumentControlView._dataContext?.CurrentPreviewPdfDocument;
+            var document = DataModel?.CurrentPreviewPdfDocument;
             if (document == null || !(value is int pageIndex) || pageIndex >= document.PageCount)
             {
                 return null;

@@ -35,7 +35,7 @@ namespace PDFConverter.Views.ControlViews
     public partial class PdfDocumentControlView : UserControl, IDocumentBaseOperation
     {
         public PdfDocumentControlView Instance => this;
-        public static PdfDocumentDataModel _dataContext;
+        public PdfDocumentDataModel _dataContext;
         public List<ItemModel> pdfList = new List<ItemModel>();
         public List<ItemModel> pdfThumbList = new List<ItemModel>();
 
@@ -51,6 +51,7 @@ namespace PDFConverter.Views.ControlViews
         {
             InitializeComponent();
             _dataContext = pddm;
+            ((PageImageConverter)Resources["PageImageConverter"]).DataModel = pddm;
             this.DataContext = _dataContext;
             totalPage = _dataContext.CurrentPreviewPdfDocument.PageCount;
 
@@ -269,7 +270,7 @@ namespace PDFConverter.Views.ControlViews
                         pta.Title = $"This is this {i + 1} Annotation";
                         pta.Contents = item.annText;
                         pta.Icon = PdfTextAnnotationIcon.Note;
-                        pta.Rectangle = new PdfRectangle(new XRect(new XPoint(item.startPoint.X, item.startPoint.Y), new XSize(30, 30)));
+                        pta.Rectangle = new PdfRectangle(new XRect(new XPoint(item.startPoint.X, page.Height.Point - item.startPoint.Y - 30), new XSize(30, 30)));
                         _dataContext.CurrentPdfDocument.Pages[index].Annotations.Add(pta);
                     }
                 }

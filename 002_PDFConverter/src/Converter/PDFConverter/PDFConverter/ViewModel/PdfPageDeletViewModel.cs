@@ -34,6 +34,7 @@ namespace PDFConverter.ViewModel
 		public PdfDocument CurrentDocument;
 		private ObservableCollection<PdfPageInfo> pdfPageInfos = new ObservableCollection<PdfPageInfo>();
 		private ManualResetEvent resetEvent = new ManualResetEvent(true);
+		private readonly object documentLock = new object();
 		public ObservableCollection<PdfPageInfo> PdfPageInfos
 		{
 			get => pdfPageInfos;
@@ -235,7 +236,11 @@ namespace PDFConverter.ViewModel
 			PdfFileDetails.Remove(pdfFileDetail);
 			PdfPageInfos.Clear();
 			this.tokenSource.Cancel();
-			CurrentDocument?.Close();
+			lock (documentLock)
+			{
+				CurrentDocument?.Close();
+				CurrentDocument = null;
+			}
 			IsEnableStart = false;
 		}
 
@@ -244,7 +249,11 @@ namespace PDFConverter.ViewModel
 			PdfFileDetails?.Clear();
 			PdfPageInfos?.Clear();
 			this.tokenSource?.Cancel();
-			CurrentDocument?.Close();
+			lock (documentLock)
+			{
+				CurrentDocument?.Close();
+				CurrentDocument = null;
+			}
 			IsEnableStart = false;
 		}
 
@@ -332,6 +341,7 @@ namespace PDFConverter.ViewModel
 				{
 					NetPowAnalysisManager.TrackCustomEventReport(eventName, "", eventActionType, "失败");
 					System.Windows.MessageBox.Show("找不到"+ pdf.FileName + "文件");
+					IsEnableStart = true;
 					return;
 				}
 				await Task.Run(() =>
@@ -348,26 +358,29 @@ namespace PDFConverter.ViewModel
 								// 如果用户要删除的页数大于可修改的页数，则自动到最大可删除页数为止
 								PdfPageSelectIndex = PdfPageSelectIndex.Take(5).ToList();
 							}
-							// 以下代码不要改变循环顺序，免得删除处自动为序号重新编排
-							int count = 1;
-							for (int i = PdfPageSelectIndex.Count -1; i >= 0; i--)
+							lock (documentLock)
 							{
-								var index = PdfPageSelectIndex[i];
-								if (CurrentDocument.Pages.Count >= index && index > 0)
+								// 以下代码不要改变循环顺序，免得删除处自动为序号重新编排
+								int count = 1;
+								for (int i = PdfPageSelectIndex.Count -1; i >= 0; i--)
 								{
-									CurrentDocument.Pages.RemoveAt(index - 1);
+									var index = PdfPageSelectIndex[i];
+									if (CurrentDocument.Pages.Count >= index && index > 0)
+									{
+										CurrentDocument.Pages.RemoveAt(index - 1);
+									}
+									pdf.Progress = (int)((double)count / PdfPageSelectIndex.Count() * 100);
+									count++;
 								}
-								pdf.Progress = (int)((double)count / PdfPageSelectIndex.Count() * 100);
-								count++;
-							}
-							if (CurrentDocument.Pages.Count > 0)
-							{
-								CurrentDocument.Save(path);
-								isSuccess = true;
-							}
-							else
-							{
-								isSuccess = false;
+								if (CurrentDocument.Pages.Count > 0)
+								{
+									CurrentDocument.Save(path);
+									isSuccess = true;
+								}
+								else
+								{
+									isSuccess = false;
+								}
 							}
 						}
 						catch(Exception)
@@ -381,15 +394,18 @@ namespace PDFConverter.ViewModel
 					// 由于上面的删除操作是对CurrentDocument.Pages.RemoveAt，这会删除存放在CurrentDocument里的数据，
 					// 从而导致导致CurrentDocument对象的数据不完整了（有一部分的数据被置成null了），因此后续转换操作会有异常，
 					// 故下面是退出数据重新让CurrentDocument存放最新的数据
-					CurrentDocument?.Close();
-					try
+					lock (documentLock)
 					{
-						CurrentDocument = new PdfDocument(pdf.FilePath);
-					}
-					catch (Exception)
-					{
-						NetPowAnalysisManager.TrackCustomEventReport(eventName, "", eventActionType, "失败");
-						throw;
+						CurrentDocument?.Close();
+						try
+						{
+							CurrentDocument = new PdfDocument(pdf.FilePath);
+						}
+						catch (Exception)
+						{
+							NetPowAnalysisManager.TrackCustomEventReport(eventName, "", eventActionType, "失败");
+							throw;
+						}
 					}
 					Process.Start("Explorer", "/select," + path);
 					NetPowAnalysisManager.TrackCustomEventReport(eventName, "", eventActionType, "结束");
@@ -401,6 +417,11 @@ namespace PDFConverter.ViewModel
 				}
 				else
 				{
+					lock (documentLock)
+					{
+						CurrentDocument?.Close();
+						CurrentDocument = new PdfDocument(pdf.FilePath);
+					}
 					NetPowAnalysisManager.TrackCustomEventReport(eventName, "", eventActionType, "失败");
 				}
 				IsEnableStart = true;
@@ -416,8 +437,11 @@ namespace PDFConverter.ViewModel
 			{
 				resetEvent.WaitOne();
 				PdfDocument pdfDocument = new PdfDocument(fileName);
-				CurrentDocument?.Close();
-				CurrentDocument = pdfDocument;
+				lock (documentLock)
+				{
+					CurrentDocument?.Close();
+					CurrentDocument = pdfDocument;
+				}
 				for (int i = 0; i < pdfDocument.Pages.Count; i++)
 				{
 					if (token.IsCancellationRequested)
@@ -469,10 +493,14 @@ namespace PDFConverter.ViewModel
 			await Task.Run(() =>
 			{
 
-				PdfPage page = this.CurrentDocument.Pages[pageIndex - 1];
 				using (PDFiumBitmap bitmap = new PDFiumBitmap(100, 140, true))
 				{
-					page.Render(bitmap, PDFiumSharp.Enums.PageOrientations.Normal, PDFiumSharp.Enums.RenderingFlags.None);
+					lock (documentLock)
+					{
+						if (this.CurrentDocument == null || pageIndex > this.CurrentDocument.Pages.Count) return;
+						PdfPage page = this.CurrentDocument.Pages[pageIndex - 1];
+						page.Render(bitmap, PDFiumSharp.Enums.PageOrientations.Normal, PDFiumSharp.Enums.RenderingFlags.None);
+					}
 					var pageInfo = pdfPageInfos[pageIndex - 1];
 					var app = Application.Current;
 					if (app == null) return;
@@ -513,6 +541,7 @@ namespace PDFConverter.ViewModel
 				{
 					using (System.Drawing.Image image = GetPageImage(pageNumber, size, document, dpi))
 					{
+						image.Save(outputStream, System.Drawing.Imaging.ImageFormat.Jpeg);
 					}
 				}
 			}

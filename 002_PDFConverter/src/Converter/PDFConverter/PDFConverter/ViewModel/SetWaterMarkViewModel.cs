@@ -150,6 +150,7 @@ namespace PDFConverter.ViewModel
 
         public void GetListBoxSource()
         {
+            this.itemData.Clear();
             for (int i = 0; i < 9; i++)
             {
                 this.itemData.Add(new LimitDataModel() { Name = WaterText });

@@ -107,7 +107,7 @@ namespace PDFConverter.ViewModel
                 foreach (var file in files)
                 {
                     FileInfo fileInfo = new FileInfo(file);
-                    if (fileInfo.Length > 2097152L && !SettingService.Instance.IsVip)
+                    if (fileInfo.Exists && fileInfo.Extension.Equals(".pdf", StringComparison.OrdinalIgnoreCase) && fileInfo.Length > 2097152L && !SettingService.Instance.IsVip)
                     {
                         LimitToastHelp.ShowLimitToastAsync(eventName, ConvertType.PDFEncrypt, true, false);
                         return;
@@ -117,7 +117,7 @@ namespace PDFConverter.ViewModel
                         if (PdfExtractorUtility.IsPasswordProtected(fileInfo.FullName))
                         {
                             ShowPasswordInputWindow(fileInfo);
-                            return;
+                            continue;
                         }
                         else
                         {

@@ -116,7 +116,7 @@ namespace PDFConverter.Views
                         else if (txtsplt.Count() == 2 && int.TryParse(txtsplt[0], out int start) == true
                             && int.TryParse(txtsplt[1], out int end) == true)
                         {
-                            for (int i = start; i <= end; i++)
+                            for (int i = start; i <= end && i <= LstPdfImage.Items.Count; i++)
                             {
                                 if (i >= 1 && i <= LstPdfImage.Items.Count)
                                 {
