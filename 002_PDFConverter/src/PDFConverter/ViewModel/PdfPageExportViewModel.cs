@@ -408,6 +408,7 @@ namespace PDFConverter.ViewModel
         {
             if (CurrentDocument == null || pdfPageInfos.Count <= 0) return;
             int pageIndex = (int)item.Tag;
+            if (pageIndex > pdfPageInfos.Count) return;
             var pageInfo = pdfPageInfos[pageIndex - 1];
             if (pageInfo.PageImage != null)
             {

@@ -466,6 +466,7 @@ namespace PDFConverter.ViewModel
 				return;
 			}
 			int pageIndex = (int)item.Tag;
+			if (pageIndex > pdfPageInfos.Count) return;
 			var pageInfo = pdfPageInfos[pageIndex - 1];
 			if (!(pageInfo.PageImage is null))
 			{
