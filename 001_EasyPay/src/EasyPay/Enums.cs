@@ -6,8 +6,7 @@ namespace EasyPay
     public enum LoginType
     {
         WeChat,
-        ALI,
-        Wechat = WeChat
+        ALI
     }
 
     /// <summary>

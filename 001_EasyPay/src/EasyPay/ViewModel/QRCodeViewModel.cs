@@ -90,7 +90,7 @@ namespace EasyPay.ViewModel
             IsShowProgressBar = true;
             UserAccountHelper.DefaultAccount.SetWin32PayType(() =>
             {
-                return LoginType.Wechat;
+                return LoginType.WeChat;
             });
             var result = await UserAccountHelper.DefaultAccount.Purchase(Privilege);
             ProcessResult(result);

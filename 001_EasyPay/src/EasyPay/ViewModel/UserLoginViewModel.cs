@@ -43,7 +43,7 @@ namespace EasyPay.ViewModel
             GoogleAnalysis.Shared.AnalysisServices.SendDataBuriedPoint("PDF-登录界面-微信");
             UserAccountHelper.DefaultAccount.SetWin32LoginType(() =>
             {
-                return LoginType.Wechat;
+                return LoginType.WeChat;
             });
             bool result = await UserAccountHelper.DefaultAccount.UserLoginAsync();
             
