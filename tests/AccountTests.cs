@@ -56,7 +56,7 @@ namespace Tests
         {
             var account = new NationUserAccount();
             Assert.False(await account.GetAllPrivilegeItem(new[] { "9999" }));
-            Assert.Equal(PrivilegeStatus.Fail, account.CurrentLPrivilegeStatus);
+            Assert.Equal(PrivilegeStatus.Fail, account.CurrentPrivilegeStatus);
         }
 
         [Fact]

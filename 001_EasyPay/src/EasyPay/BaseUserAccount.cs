@@ -9,9 +9,9 @@ namespace EasyPay
 {
     public abstract class BaseUserAccount : IUserAccount
     {
-        private const string UserCacheKey = "UserInfo";
+        protected const string UserCacheKey = "UserInfo";
         private LoginStatus currentLoginStatus = LoginStatus.Fail;
-        private PrivilegeStatus currentLPrivilegeStatus = PrivilegeStatus.Fail;
+        private PrivilegeStatus currentPrivilegeStatus = PrivilegeStatus.Fail;
         private Func<LoginType> win32LoginType;
         private Func<LoginType> win32PayType;
 
@@ -29,12 +29,12 @@ namespace EasyPay
             }
         }
 
-        public PrivilegeStatus CurrentLPrivilegeStatus
+        public PrivilegeStatus CurrentPrivilegeStatus
         {
-            get => currentLPrivilegeStatus;
+            get => currentPrivilegeStatus;
             protected set
             {
-                currentLPrivilegeStatus = value;
+                currentPrivilegeStatus = value;
                 CurrentPrivilegeStatusChanged?.Invoke(value);
             }
         }

@@ -9,7 +9,7 @@ namespace EasyPay
 
         event Action<LoginStatus> CurrentLoginStatusChanged;
 
-        PrivilegeStatus CurrentLPrivilegeStatus { get; }
+        PrivilegeStatus CurrentPrivilegeStatus { get; }
 
         event Action<PrivilegeStatus> CurrentPrivilegeStatusChanged;
 

@@ -24,22 +24,22 @@ namespace EasyPay
 
         private async Task<bool> DoGetAllPrivilegeItem()
         {
-            CurrentLPrivilegeStatus = PrivilegeStatus.Loading;
+            CurrentPrivilegeStatus = PrivilegeStatus.Loading;
             if (microsoftStoreContext==null)
             {
                 if (await DefaultUserLoginAsync()==false)
                 {
-                    CurrentLPrivilegeStatus = PrivilegeStatus.Fail;
+                    CurrentPrivilegeStatus = PrivilegeStatus.Fail;
                     return false;
                 }
             }
 
-            var itemMappingIds = new List<PrivilegeItem>();
+            var privilegeItems = new List<PrivilegeItem>();
             string[] productKinds = { "Durable", "Consumable", "Subscription" };
             var products = await microsoftStoreContext!.GetAssociatedStoreProductsAsync(productKinds);
             if (products.Products.Count==0)
             {
-                CurrentLPrivilegeStatus = PrivilegeStatus.Fail;
+                CurrentPrivilegeStatus = PrivilegeStatus.Fail;
                 return false;
             }
 
@@ -76,7 +76,7 @@ namespace EasyPay
                     vipType = 13;
                 }
 
-                itemMappingIds.Add(new PrivilegeItem()
+                privilegeItems.Add(new PrivilegeItem()
                 {
                     Key = item.Value.StoreId,
                     Unit = item.Value.Price.CurrencyCode,
@@ -86,10 +86,10 @@ namespace EasyPay
                     VIPType = vipType
                 });
             }
-            Privileges = itemMappingIds.OrderBy(v => v).ToArray();
+            Privileges = privilegeItems.OrderBy(v => v).ToArray();
 
 
-            CurrentLPrivilegeStatus = PrivilegeStatus.Suc;
+            CurrentPrivilegeStatus = PrivilegeStatus.Suc;
             return true;
         }
 

@@ -77,9 +77,8 @@ namespace EasyPay
                 new KeyValuePair<string, string>("code", userID));
             RestRequest request = new RestRequest(url);
             request.OnBeforeDeserialization = resp => { resp.ContentType = "application/json"; };
-            var wechat = restClient.Get<EasyPay.JsonModel.WechatLoginJsonModel>(request);
-            var key = wechat.Data;
-            userKey = key?.openid;
+            var wechat = restClient.Get<WechatLoginJsonModel>(request);
+            userKey = wechat.Data?.openid;
             return !string.IsNullOrEmpty(userKey);
         }
 
@@ -113,14 +112,13 @@ namespace EasyPay
 
         public bool GetUserInfoByToken()
         {
-            var TokenLoginJsonModel = LantanexJsonModel.GetUserTokenLoginModel(accessToken);
+            var loginJsonModel = LantanexJsonModel.GetUserTokenLoginModel(accessToken);
             var request = new RestRequest(AccountConfig.PayServerURL + "/appPay/api/user/info/tokenLogin", Method.POST);
-            request.AddJsonBody(TokenLoginJsonModel);
+            request.AddJsonBody(loginJsonModel);
             var data = restClient.Post<LantanexWrapUserInfoJsonModel>(request);
             if (IsResultOK(data))
             {
                 var userinfo = data.Data.data;
-                var userName = userinfo.userId;
                 var vip = userinfo.isR;
                 var expireTime = userinfo.timeExpire;
                 userKey = userinfo.userId;
@@ -141,14 +139,14 @@ namespace EasyPay
             {
                 if (LoginType == EasyPay.LoginType.WeChat)
                 {
-                    TokenLoginJsonModel = LantanexJsonModel.GetWechatUserInfoModel(userKey);
+                    loginJsonModel = LantanexJsonModel.GetWechatUserInfoModel(userKey);
                 }
                 else
                 {
-                    TokenLoginJsonModel = LantanexJsonModel.GetALIUserInfoModel(userKey);
+                    loginJsonModel = LantanexJsonModel.GetALIUserInfoModel(userKey);
                 }
 
-                return GetUserInfo(TokenLoginJsonModel);
+                return GetUserInfo(loginJsonModel);
             }
         }
 
@@ -261,15 +259,14 @@ namespace EasyPay
         {
             Task<bool> rtnTask = new Task<bool>(() =>
             {
-                CurrentLPrivilegeStatus = PrivilegeStatus.Loading;
-                var JsonModel = LantanexJsonModel.GetPriceItemModel(priceIds);
+                CurrentPrivilegeStatus = PrivilegeStatus.Loading;
+                var jsonModel = LantanexJsonModel.GetPriceItemModel(priceIds);
                 var request = new RestRequest(AccountConfig.PayServerURL + "/appPay/api/pay/price/getPrice", Method.POST);
-                request.AddJsonBody(JsonModel);
+                request.AddJsonBody(jsonModel);
                 var restdata = restClient.Post<LantanexWrapPrivilegeJsonModel>(request);
                 if (IsResultOK(restdata))
                 {
-                    var privilegeitem = restdata.Data;
-                    Privileges = privilegeitem.data.Select(v =>
+                    Privileges = restdata.Data.data.Select(v =>
                     {
                         return new PrivilegeItem()
                         {
@@ -281,12 +278,12 @@ namespace EasyPay
                         };
                     }).OrderBy(v => v).ToArray();
 
-                    CurrentLPrivilegeStatus = PrivilegeStatus.Suc;
+                    CurrentPrivilegeStatus = PrivilegeStatus.Suc;
                     return true;
                 }
                 else
                 {
-                    CurrentLPrivilegeStatus = PrivilegeStatus.Fail;
+                    CurrentPrivilegeStatus = PrivilegeStatus.Fail;
                     return false;
                 }
             });
@@ -305,8 +302,8 @@ namespace EasyPay
         {
             return Task.Run(() =>
             {
-                var videoQrCode = GetPurchaseQRCode(privilegeItem, payType);
-                if (string.IsNullOrEmpty(videoQrCode))
+                var qrCode = GetPurchaseQRCode(privilegeItem, payType);
+                if (string.IsNullOrEmpty(qrCode))
                 {
                     return new PayResult()
                     {
@@ -322,7 +319,7 @@ namespace EasyPay
 
                         IsSuccess = true,
                         UserAccountType = AccountType,
-                        SuccessMessage = videoQrCode,
+                        SuccessMessage = qrCode,
                         PurchaseOrder = OrderNo
                     };
                 }
@@ -391,7 +388,7 @@ namespace EasyPay
 
         protected string GetPurchaseQRCode(PrivilegeItem privilegeItem, LoginType userAccountType)
         {
-            LantanexJsonModel JsonModel = LantanexJsonModel.GetPayQRCodeModel(User.UserName, privilegeItem.Price, (privilegeItem.Title + "-" + AccountConfig.Lantanex_ChannelName), privilegeItem.VIPType.Value);
+            LantanexJsonModel jsonModel = LantanexJsonModel.GetPayQRCodeModel(User.UserName, privilegeItem.Price, (privilegeItem.Title + "-" + AccountConfig.Lantanex_ChannelName), privilegeItem.VIPType.Value);
             string posturl = null;
 
             var directory = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
@@ -399,17 +396,17 @@ namespace EasyPay
 
             if (userAccountType == EasyPay.LoginType.WeChat)
             {
-                JsonModel.attach = attach;
+                jsonModel.attach = attach;
                 posturl = AccountConfig.PayServerURL + "/appPay/api/weixin/order/getQrCode";
             }
             else
             {
-                JsonModel.body = attach;
+                jsonModel.body = attach;
                 posturl = AccountConfig.PayServerURL + "/appPay/api/alipay/order/getQrCode";
             }
             var request = new RestRequest(posturl, Method.POST);
 
-            request.AddJsonBody(JsonModel);
+            request.AddJsonBody(jsonModel);
             var data = restClient.Post<LantanexWrapPurchaseJsonModel>(request);
 
             if (IsResultOK(data))
@@ -441,9 +438,9 @@ namespace EasyPay
 
                 if (userID != null && GetWeChatUserKeyByUserID(userID))
                 {
-                    var loginModle = LantanexJsonModel.GetWechatUserInfoModel(userKey);
+                    var loginModel = LantanexJsonModel.GetWechatUserInfoModel(userKey);
 
-                    return GetUserInfo(loginModle);
+                    return GetUserInfo(loginModel);
 
                 }
 
@@ -455,23 +452,23 @@ namespace EasyPay
 
                 if (userKey != null)
                 {
-                    var loginModle = LantanexJsonModel.GetALIUserInfoModel(userKey);
+                    var loginModel = LantanexJsonModel.GetALIUserInfoModel(userKey);
 
-                    return GetUserInfo(loginModle);
+                    return GetUserInfo(loginModel);
                 }
 
                 return false;
             }
         }
 
-        protected string Get3rdUserPrimaryKeyValueByName(Uri URL, string PrimayKeyName)
+        protected string Get3rdUserPrimaryKeyValueByName(Uri URL, string primaryKeyName)
         {
             var userID = URL.Query.Replace("?", "").Split('&').FirstOrDefault(v =>
              {
                  if (!string.IsNullOrWhiteSpace(v))
                  {
                      var vs = v.Split('=');
-                     if (vs.Length == 2 && vs[0].Equals(PrimayKeyName, StringComparison.OrdinalIgnoreCase))
+                     if (vs.Length == 2 && vs[0].Equals(primaryKeyName, StringComparison.OrdinalIgnoreCase))
                      {
                          return true;
                      }
@@ -509,7 +506,7 @@ namespace EasyPay
             accessToken = null;
             LocalDataFactory.GetLocalDataByCurrentEnv().SetValue("token", "");
             LocalDataFactory.GetLocalDataByCurrentEnv().SetValue("falseName", "");
-            LocalDataFactory.GetLocalDataByCurrentEnv().SetValue("UserInfo", null);
+            LocalDataFactory.GetLocalDataByCurrentEnv().SetValue(UserCacheKey, null);
 
             userKey = null;
             User = null;

@@ -44,13 +44,13 @@ namespace EasyPay
             AnalysisServices.Init("UA-XXXXXXXXX-X", "PDFconverter", version, (DataServicesPlatform)channel);
             AnalysisServices.Start();
 
-            if (EasyPay.Tool.EnvironmentHelper.IsUWPEnvironment)
+            if (EnvironmentHelper.IsUWPEnvironment)
             {
-                DefaultAccount = new EasyPay.MicrosoftUserAccount();
+                DefaultAccount = new MicrosoftUserAccount();
             }
             else
             {
-                DefaultAccount = new EasyPay.NationUserAccount();
+                DefaultAccount = new NationUserAccount();
             }
         }
 

@@ -51,8 +51,7 @@ namespace EasyPay.JsonModel
         public string GetSign()
         {
             string signRowString = "noncestr=" + this.noncestr + "&timestamp=" + this.timestamp + "&key=" + AccountConfig.Lantanex_AUTH_Salt;
-            signRowString = GetMD5WithString(signRowString).ToUpper();
-            return signRowString;
+            return GetMD5WithString(signRowString).ToUpper();
         }
 
         public string GetMD5WithString(string source)
@@ -74,75 +73,63 @@ namespace EasyPay.JsonModel
 
         public string GetTimeStamp()
         {
-            string timeStamp = Convert.ToInt64((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds).ToString();
-            return timeStamp;
+            return Convert.ToInt64((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds).ToString();
         }
 
         public string GetNoncestr()
         {
-            string noncestr = System.Guid.NewGuid().ToString().Replace("-", "").Substring(0, 32);
-            return noncestr;
+            return System.Guid.NewGuid().ToString().Replace("-", "").Substring(0, 32);
         }
 
-        public static LantanexJsonModel GetPayQRCodeModel(string LantanexUserID, string Price, string Subject, int vipType)
+        public static LantanexJsonModel GetPayQRCodeModel(string lantanexUserID, string price, string subject, int vipType)
         {
 
-            LantanexJsonModel pcjm = new LantanexJsonModel()
+            return new LantanexJsonModel()
             {
                 appid = "WECHAT_APP_ID_PLACEHOLDER",
                 app_id = AccountConfig.ALILogin_WebURL_Arg_APPID,
                 vipType = vipType,
-                userId = LantanexUserID,
-                total_fee = Price,
-                subject = Subject,
-                body = Subject,
-                total_amount = Price,
+                userId = lantanexUserID,
+                total_fee = price,
+                subject = subject,
+                body = subject,
+                total_amount = price,
                 spbill_create_ip = "192.168.11.84",
             };
-
-            return pcjm;
         }
 
         public static LantanexJsonModel GetPriceItemModel(string[] priceIds)
         {
-            LantanexJsonModel pcjm = new LantanexJsonModel()
+            return new LantanexJsonModel()
             {
                 functionIds = priceIds
             };
-
-            return pcjm;
         }
 
         public static LantanexJsonModel GetUserTokenLoginModel(string token)
         {
-            LantanexJsonModel pcjm = new LantanexJsonModel()
+            return new LantanexJsonModel()
             {
                 accessToken = token
             };
-
-            return pcjm;
         }
 
         public static LantanexJsonModel GetALIUserInfoModel(string aliUserID)
         {
-            LantanexJsonModel pcjm = new LantanexJsonModel()
+            return new LantanexJsonModel()
             {
                 aliUserId = aliUserID,
                 loginPlatform = "ALI"
             };
-
-            return pcjm;
         }
 
         public static LantanexJsonModel GetWechatUserInfoModel(string weChatUserID)
         {
-            LantanexJsonModel pcjm = new LantanexJsonModel()
+            return new LantanexJsonModel()
             {
                 openId = weChatUserID,
                 loginPlatform = "WX"
             };
-
-            return pcjm;
         }
 
         public LantanexJsonModel()

@@ -28,12 +28,12 @@ namespace EasyPay.ViewModel
             get { return countDownTimeSpan; }
             set { Set("CountDownTimeSpan", ref countDownTimeSpan, value);}
         }
-        private bool isDispalyCountDown = false;
+        private bool isDisplayCountDown = false;
 
-        public bool IsDispalyCountDown
+        public bool IsDisplayCountDown
         {
-            get { return isDispalyCountDown; }
-            set { Set("IsDispalyCountDown", ref isDispalyCountDown, value); }
+            get { return isDisplayCountDown; }
+            set { Set("IsDisplayCountDown", ref isDisplayCountDown, value); }
         }
 
         private double priceBeforeDiscount = 0;
@@ -54,7 +54,7 @@ namespace EasyPay.ViewModel
 
         public ObservableCollection<Model.PurchaseItem> PurchaseItems { get; set; } = new ObservableCollection<Model.PurchaseItem>();
 
-        private Platform currentPlatfrom;
+        private Platform currentPlatform;
         private LoginStatus loginStatus;
         public PrivilegeStatus getPrivilegeStatus;
         public bool IsShowReadyBuy
@@ -66,7 +66,7 @@ namespace EasyPay.ViewModel
         }
         
 
-        public Platform CurrentPlatfrom { get => currentPlatfrom; set => currentPlatfrom = value; }
+        public Platform CurrentPlatform { get => currentPlatform; set => currentPlatform = value; }
         public LoginStatus UserLoginStatus
         {
             get => loginStatus;
@@ -105,7 +105,7 @@ namespace EasyPay.ViewModel
         }      
         public bool IsShowSubcribe
         {
-            get => this.CurrentPlatfrom == Platform.win32;
+            get => this.CurrentPlatform == Platform.win32;
         }
 
         private bool purchaseDoubleClickPrevent;
@@ -148,7 +148,7 @@ namespace EasyPay.ViewModel
 
         public BuyVIPViewModel()
         {
-            CurrentPlatfrom = UserAccountHelper.DefaultAccount.CurrentPlatform;
+            CurrentPlatform = UserAccountHelper.DefaultAccount.CurrentPlatform;
             GetLoginMessage();
             GetPrivilegeMessage();
 
@@ -278,7 +278,7 @@ namespace EasyPay.ViewModel
         {
             System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
-                this.GetPrivilegeStatus = UserAccountHelper.DefaultAccount.CurrentLPrivilegeStatus;
+                this.GetPrivilegeStatus = UserAccountHelper.DefaultAccount.CurrentPrivilegeStatus;
                 if (this.GetPrivilegeStatus == PrivilegeStatus.Suc)
                 {
                     this.GeneratePrivilege();
@@ -290,21 +290,21 @@ namespace EasyPay.ViewModel
         {
             get
             {
-                return CurrentPlatfrom == Platform.win32 || (UserAccountHelper.DefaultAccount.Privileges != null && UserAccountHelper.DefaultAccount.Privileges.Count() > 0 && UserAccountHelper.DefaultAccount.Privileges[0].Unit == "CNY");
+                return CurrentPlatform == Platform.win32 || (UserAccountHelper.DefaultAccount.Privileges != null && UserAccountHelper.DefaultAccount.Privileges.Count() > 0 && UserAccountHelper.DefaultAccount.Privileges[0].Unit == "CNY");
             }
         }
         public bool IsShowDiscountNative
         {
             get
             {
-                return IsShowDiscount && CurrentPlatfrom == Platform.win32;
+                return IsShowDiscount && CurrentPlatform == Platform.win32;
             }
         }
         public bool IsShowDiscountMicrosoft
         {
             get
             {
-                return IsShowDiscount && CurrentPlatfrom == Platform.uwp;
+                return IsShowDiscount && CurrentPlatform == Platform.uwp;
             }
         }
         public void GeneratePrivilege()
@@ -317,7 +317,7 @@ namespace EasyPay.ViewModel
                 this.PurchaseItems.Clear();
                 foreach (var item in UserAccountHelper.DefaultAccount.Privileges)
                 {
-                    if (this.CurrentPlatfrom == Platform.win32)
+                    if (this.CurrentPlatform == Platform.win32)
                     {
                         PurchaseItems.Add(new Model.PurchaseItem() { Price = item.Price, Name = item.Title, StoreID = item.Key, VIPType = item.VIPType });
                     }
@@ -386,7 +386,7 @@ namespace EasyPay.ViewModel
             this.PurchaseDoubleClickPrevent = true;
             if (this.UserLoginStatus == LoginStatus.Fail)
             {
-                if (CurrentPlatfrom == Platform.win32)
+                if (CurrentPlatform == Platform.win32)
                     await Dialog.Show<View.UserLogin>("BuyVIP").Initialize<UserLoginViewModel>(v =>
                       {
 
