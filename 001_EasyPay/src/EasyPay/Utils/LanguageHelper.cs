@@ -7,28 +7,28 @@ namespace EasyPay.Utils
 {
     public class LanguageHelper
     {
-        private static string getLanguage;
-        public static string Getlanguage
+        private static string currentLanguage;
+        public static string CurrentLanguage
         {
             get
             {
-                if (string.IsNullOrWhiteSpace(getLanguage))
+                if (string.IsNullOrWhiteSpace(currentLanguage))
                 {
                     try
                     {
-                        getLanguage = Thread.CurrentThread.CurrentCulture.Name;
+                        currentLanguage = Thread.CurrentThread.CurrentCulture.Name;
                     }
                     catch
                     {
-                        getLanguage = null;
+                        currentLanguage = null;
                     }
 
                 }
-                return getLanguage;
+                return currentLanguage;
             }
             private set
             {
-                getLanguage = value;
+                currentLanguage = value;
             }
         }
         public static void LoadLanguage()
@@ -36,13 +36,13 @@ namespace EasyPay.Utils
             ResourceDictionary dict = null;
             try
             {
-                string culture = Getlanguage;
+                string culture = CurrentLanguage;
                 if (string.IsNullOrWhiteSpace(culture))
                 {
                     Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-us");
                     CultureInfo currentCulture = CultureInfo.CurrentCulture;
                     dict = Application.LoadComponent(new Uri("/Resources/" + currentCulture.Name + ".xaml", UriKind.Relative)) as ResourceDictionary;
-                    Getlanguage = currentCulture.Name;
+                    CurrentLanguage = currentCulture.Name;
                 }
                 else
                 {
@@ -58,7 +58,7 @@ namespace EasyPay.Utils
         public static string GetValue(string key)
         {
             string result = string.Empty;
-            string culture = Getlanguage;
+            string culture = CurrentLanguage;
             ResourceDictionary dict = null;
             try
             {
@@ -67,7 +67,7 @@ namespace EasyPay.Utils
                     Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-us");
                     CultureInfo currentCulture = CultureInfo.CurrentCulture;
                     dict = Application.LoadComponent(new Uri("/Resources/" + currentCulture.Name + ".xaml", UriKind.Relative)) as ResourceDictionary;
-                    Getlanguage = currentCulture.Name;
+                    CurrentLanguage = currentCulture.Name;
                 }
                 else
                 {
@@ -93,8 +93,7 @@ namespace EasyPay.Utils
         {
             try
             {
-                var item = lang.Split('-')[0];
-                return item;
+                return lang.Split('-')[0];
             }
             catch
             {

@@ -64,7 +64,7 @@ namespace EasyPay.View
 
                     if (!string.IsNullOrEmpty(str) && str.Contains(","))
                     {
-                        var tmp = str.Split(new[] { ',' }, 2).ToArray();
+                        var tmp = str.Split(new[] { ',' }, 2);
 
                         res.Add(tmp[0], tmp[1]);
                     }

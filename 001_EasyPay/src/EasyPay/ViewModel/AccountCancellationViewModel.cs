@@ -4,8 +4,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using HandyControl.Tools.Extension;
 
-using Newtonsoft.Json;
-
 using RestSharp;
 
 using System;
@@ -68,11 +66,10 @@ namespace EasyPay.ViewModel
             {
                 try
                 {
-                    var _model = new LantanexJsonModel() { accessToken = userAccount.accessToken };
-                    var jsonData = JsonConvert.SerializeObject(_model);
-                    var _request = new RestRequest(AccountConfig.PayServerURL + "/appPay/api/user/info/theCancellation", Method.POST, RestSharp.DataFormat.Json);
-                    _request.AddJsonBody(_model);
-                    var res = restClient.Post<LantanexWrapPrivilegeJsonModel>(_request);
+                    var model = new LantanexJsonModel() { accessToken = userAccount.accessToken };
+                    var request = new RestRequest(AccountConfig.PayServerURL + "/appPay/api/user/info/theCancellation", Method.POST, RestSharp.DataFormat.Json);
+                    request.AddJsonBody(model);
+                    var res = restClient.Post<LantanexWrapPrivilegeJsonModel>(request);
                     if(userAccount.IsResultOK(res))
                     {
                         UserAccountHelper.DefaultAccount?.UserLogoutAsync();

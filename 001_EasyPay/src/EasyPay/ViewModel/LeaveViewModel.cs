@@ -25,7 +25,7 @@ namespace EasyPay.ViewModel
 
         public string CurrencySymbol => CultureInfo.CurrentCulture.NumberFormat.CurrencySymbol;
 
-        public bool RegionName => CultureInfo.CurrentCulture.Name == "zh-CN";
+        public bool IsChineseRegion => CultureInfo.CurrentCulture.Name == "zh-CN";
 
         public bool IsShowDiscount
         {

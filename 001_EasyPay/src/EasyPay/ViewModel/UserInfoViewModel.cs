@@ -21,11 +21,11 @@ namespace EasyPay.ViewModel
             }
         }
 
-        private Platform currentPlatfrom;
-        public Platform CurrentPlatfrom
+        private Platform currentPlatform;
+        public Platform CurrentPlatform
         {
-            get => currentPlatfrom;
-            set => currentPlatfrom = value;
+            get => currentPlatform;
+            set => currentPlatform = value;
         }
 
         private LoginStatus loginStatus;
@@ -44,11 +44,11 @@ namespace EasyPay.ViewModel
 
         public bool IsShowCircleProgress => UserLoginStatus == LoginStatus.Loading;
 
-        public bool IsShowWeChatAndAliLoginPopup => UserLoginStatus == LoginStatus.Fail && CurrentPlatfrom == Platform.win32;
+        public bool IsShowWeChatAndAliLoginPopup => UserLoginStatus == LoginStatus.Fail && CurrentPlatform == Platform.win32;
 
-        public bool IsShowReloadButton => UserLoginStatus == LoginStatus.Fail && CurrentPlatfrom == Platform.uwp;
+        public bool IsShowReloadButton => UserLoginStatus == LoginStatus.Fail && CurrentPlatform == Platform.uwp;
 
-        public bool IsShowExitButton => CurrentPlatfrom == Platform.win32;
+        public bool IsShowExitButton => CurrentPlatform == Platform.win32;
 
         public bool IsShowUserInfo => UserLoginStatus == LoginStatus.Suc;
 
@@ -78,15 +78,15 @@ namespace EasyPay.ViewModel
 
         public UserInfoViewModel()
         {
-            GetUseAccountMessage();
+            GetUserAccountMessage();
             UserAccountHelper.DefaultAccount.CurrentLoginStatusChanged += DefaultAccount_CurrentLoginStatusChanged;
-            BuyVipCommand = new RelayCommand(OnBuyVipComand);
+            BuyVipCommand = new RelayCommand(OnBuyVipCommand);
             LogoutCommand = new RelayCommand(Logout);
             AccountCancellationCommand = new RelayCommand(AccountCancellation);
-            CurrentPlatfrom = UserAccountHelper.DefaultAccount.CurrentPlatform;
+            CurrentPlatform = UserAccountHelper.DefaultAccount.CurrentPlatform;
         }
 
-        public void GetUseAccountMessage()
+        public void GetUserAccountMessage()
         {
             Application.Current.Dispatcher.Invoke(() =>
             {
@@ -107,7 +107,7 @@ namespace EasyPay.ViewModel
 
         private void DefaultAccount_CurrentLoginStatusChanged(LoginStatus loginStatus)
         {
-            GetUseAccountMessage();
+            GetUserAccountMessage();
         }
 
         private void Logout()
@@ -126,7 +126,7 @@ namespace EasyPay.ViewModel
             Dialog.Show<EasyPay.View.AccountCancellation>().GetResultAsync<object>();
         }
 
-        private void OnBuyVipComand()
+        private void OnBuyVipCommand()
         {
             GoogleAnalysis.Shared.AnalysisServices.SendDataBuriedPoint("PDF-个人中心-开通VIP");
             Dialog.Show<BuyVIP>().GetResultAsync<object>();
