@@ -356,15 +356,11 @@ namespace PDFConverter.LimitToast
         /// </summary>
         public static string PDFAddWaterText(PDFWaterToolModel model,string pdfFilePath, string exportDoc)
         {
-            var tempFileName = Path.GetFileName(pdfFilePath);
             var fileNameWithoutExtension = Path.GetFileNameWithoutExtension(pdfFilePath);
             var extension = Path.GetExtension(pdfFilePath);
-            tempFileName = fileNameWithoutExtension + "_" + System.DateTime.Now.ToString("yyyyMMddfff") + extension;
-
-            var pdfFileDirectory = Path.GetDirectoryName(pdfFilePath);
+            var tempFileName = fileNameWithoutExtension + "_" + System.DateTime.Now.ToString("yyyyMMddfff") + extension;
 
             string finalPath = Path.Combine(exportDoc, tempFileName);
-            string OutPath = finalPath;
 
             try
             {
@@ -372,7 +368,7 @@ namespace PDFConverter.LimitToast
                 pdf.LoadFromFile(pdfFilePath);
                 double textRealWidth = 0;
 
-                System.Windows.Application.Current.Dispatcher.Invoke(new System.Func<string>(() => {
+                System.Windows.Application.Current.Dispatcher.Invoke(() => {
                     //获取文字白高度
 
                     textRealWidth = GetTextWidth(model.WaterText, 20 * model.Size);
@@ -381,8 +377,8 @@ namespace PDFConverter.LimitToast
                     foreach (Spire.Pdf.PdfPageBase page in pdf.Pages)
                     {
                         //使用平铺方式设置PDF背景水印
-                        float s1 = (float)page.Canvas.ClientSize.Width / (float)3;
-                        float s2 = (float)page.Canvas.ClientSize.Height / (float)3;
+                        float s1 = (float)page.Canvas.ClientSize.Width / 3;
+                        float s2 = (float)page.Canvas.ClientSize.Height / 3;
 
                         if (textRealWidth > page.Canvas.ClientSize.Width)
                         {
@@ -390,8 +386,6 @@ namespace PDFConverter.LimitToast
                         }
                         else
                         {
-                            double s11 = page.Canvas.ClientSize.Width / textRealWidth;
-
                             s1 = (float)textRealWidth;
                         }
                         if (s1 > page.Canvas.ClientSize.Height)
@@ -400,21 +394,19 @@ namespace PDFConverter.LimitToast
                         }
                         else
                         {
-                            double s22 = page.Canvas.ClientSize.Height / textRealWidth;
-
                             s2 = (float)textRealWidth;
                         }
                         Spire.Pdf.Graphics.PdfTilingBrush brush = new Spire.Pdf.Graphics.PdfTilingBrush(new System.Drawing.SizeF(s1, s2));
                         brush.Graphics.SetTransparency(model.Opacity);
                         brush.Graphics.Save();
                         brush.Graphics.TranslateTransform(brush.Size.Width / 2, brush.Size.Height / 2);
-                        brush.Graphics.RotateTransform((float)model.TextRotatedDegree);
+                        brush.Graphics.RotateTransform(model.TextRotatedDegree);
 
                         float x = 0.0f, y = 0f;
 
-                        Spire.Pdf.Graphics.PdfTrueTypeFont f12 = new Spire.Pdf.Graphics.PdfTrueTypeFont(new System.Drawing.Font("宋体", 20 * model.Size,
+                        Spire.Pdf.Graphics.PdfTrueTypeFont font = new Spire.Pdf.Graphics.PdfTrueTypeFont(new System.Drawing.Font("宋体", 20 * model.Size,
                         System.Drawing.FontStyle.Regular), true);
-                        brush.Graphics.DrawString(model.WaterText, f12, Spire.Pdf.Graphics.PdfBrushes.LightGray, x, y,
+                        brush.Graphics.DrawString(model.WaterText, font, Spire.Pdf.Graphics.PdfBrushes.LightGray, x, y,
                         new Spire.Pdf.Graphics.PdfStringFormat(Spire.Pdf.Graphics.PdfTextAlignment.Center));
 
                         brush.Graphics.Restore();
@@ -422,11 +414,11 @@ namespace PDFConverter.LimitToast
                         page.Canvas.DrawRectangle(brush, new System.Drawing.RectangleF(new System.Drawing.PointF(0, 0), page.Canvas.ClientSize));
                     }
                     //保存PDF
-                    pdf.SaveToFile(OutPath);
-                    return OutPath;
-                }));
+                    pdf.SaveToFile(finalPath);
+                    return finalPath;
+                });
 
-                return OutPath;
+                return finalPath;
             }
             catch (System.Exception)
             {
