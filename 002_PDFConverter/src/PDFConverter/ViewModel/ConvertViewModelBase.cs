@@ -217,18 +217,18 @@ namespace PDFConverter.ViewModel
                         WaitHandle.WaitOne(); //wait for set or Close     
                     }
 
-                    var bl = false;
+                    var hasTask = false;
                     ConvertTaskModel nextTask = null;
                     lock (LockObj)
                     {
-                        bl = TaskQueue.Count > 0;
-                        if (bl)
+                        hasTask = TaskQueue.Count > 0;
+                        if (hasTask)
                         {
                             nextTask = TaskQueue.Dequeue();
                         }
                     }
 
-                    if (bl)
+                    if (hasTask)
                     {
                         lock (LockObj) ConvertingQueue.Add(nextTask);
                         nextTask.Execute();
@@ -311,9 +311,9 @@ namespace PDFConverter.ViewModel
             RaisePropertyChanged(nameof(SelectedCount));
 
             // 切换转换类型完成
-            var m = "PDF转换";
+            var mod = "PDF转换";
             var location = ConfirmFunSwitchEventActionType();
-            NetPowAnalysisManager.TrackCustomEventReport(m, "", location, "");
+            NetPowAnalysisManager.TrackCustomEventReport(mod, "", location, "");
         }
 
         /// <summary>
@@ -349,10 +349,10 @@ namespace PDFConverter.ViewModel
         /// </summary>
         protected virtual void SelectFileMethod()
         {
-            var m = new FolderBrowserDialog();
-            if (m.ShowDialog() == DialogResult.OK)
+            var dialog = new FolderBrowserDialog();
+            if (dialog.ShowDialog() == DialogResult.OK)
             {
-                OutputCustomPath = m.SelectedPath;
+                OutputCustomPath = dialog.SelectedPath;
             }
         }
 
@@ -619,8 +619,8 @@ namespace PDFConverter.ViewModel
         /// <returns></returns>
         protected bool CheckTaskExistState(List<ConvertTaskModel> taskModels, ConvertTaskModel taskModel)
         {
-            var flag = taskModels.FirstOrDefault(p => p.SourcePath == taskModel.SourcePath);
-            if (flag != null)
+            var existingTask = taskModels.FirstOrDefault(p => p.SourcePath == taskModel.SourcePath);
+            if (existingTask != null)
             {
                 return true;
             }
@@ -635,41 +635,41 @@ namespace PDFConverter.ViewModel
         /// <param name="e"></param>
         protected void ConvertTaskModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            var sender2 = sender as ConvertTaskModel;
+            var taskModel = sender as ConvertTaskModel;
             if (e.PropertyName.Equals("ExecuteState"))
             {
-                if (sender2.ExecuteState == ExecuteState.Succeed || sender2.ExecuteState == ExecuteState.Failed)
+                if (taskModel.ExecuteState == ExecuteState.Succeed || taskModel.ExecuteState == ExecuteState.Failed)
                 {
                     lock (LockObj)
                     {
-                        CompletedTasks.Add(sender2);
-                        ConvertingQueue.Remove(sender2);
+                        CompletedTasks.Add(taskModel);
+                        ConvertingQueue.Remove(taskModel);
                     }
                     // 继续允许添加任务
                     WaitHandle.Set();
                 }
 
-                if (sender2.ExecuteState == ExecuteState.Succeed)
+                if (taskModel.ExecuteState == ExecuteState.Succeed)
                 {
-                    ConvertTaskSucceed(sender2);
+                    ConvertTaskSucceed(taskModel);
 
                     //上传成功任务到图表
                     if (ConvertingQueue.Count == 0 && TaskQueue.Count == 0)
                     {
-                        float num = (float)(CompletedTasks.FindAll(delegate (ConvertTaskModel o)
+                        float successRate = (float)(CompletedTasks.FindAll(delegate (ConvertTaskModel o)
                         {
                             return o.ExecuteState == ExecuteState.Succeed;
                         }).ToList().Count * 1.0 / CompletedTasks.Count);
 
-                        AllConvertTaskCompleted(num);
+                        AllConvertTaskCompleted(successRate);
 
                         CompletedTasks.Clear();
                     }
                 }
 
-                if (sender2.ExecuteState == ExecuteState.Failed)
+                if (taskModel.ExecuteState == ExecuteState.Failed)
                 {
-                    ConvertTaskFailed(sender2);
+                    ConvertTaskFailed(taskModel);
                 }
 
                 Application.Current.Dispatcher.Invoke(() =>

@@ -10,7 +10,7 @@ namespace PDFConverter.ViewModel
     public class PdfActionsViewModel : ViewModelBase
     {
         #region 属性
-        private int LastSeletedIndex;
+        private int lastSelectedIndex;
         public RelayCommand<SelectionChangedEventArgs> ChangeModeCmd { get; set; }
        
         public RelayCommand<ConvertType> RightKeyCmd { get; set; }
@@ -51,9 +51,8 @@ namespace PDFConverter.ViewModel
                 return;
             }
 
-            var TabControl = Helper.TreeHelper.FindParent<TabControl>((TabItem)e.Source);
-            int seletedIndex = TabControl.SelectedIndex;
-            LastSeletedIndex = seletedIndex;
+            var tabControl = Helper.TreeHelper.FindParent<TabControl>((TabItem)e.Source);
+            lastSelectedIndex = tabControl.SelectedIndex;
         }
 
         private void PreviewMouseLeftButtonUp(MouseButtonEventArgs e)
@@ -62,20 +61,20 @@ namespace PDFConverter.ViewModel
             {
                 return;
             }
-            var TabControl = Helper.TreeHelper.FindParent<TabControl>((TabItem)e.Source);
+            var tabControl = Helper.TreeHelper.FindParent<TabControl>((TabItem)e.Source);
 
-            int selectedIndex = TabControl.SelectedIndex;
+            int selectedIndex = tabControl.SelectedIndex;
 
-            var hasPdfSplit = LastSeletedIndex == 0 && App.Locator.PDFSplit.PdfPageInfos.Count > 15;
-            var hasPdfDelet = LastSeletedIndex == 2 && App.Locator.PDFPageDelet.PdfPageInfos.Count > 15;
-            var hasPdfExport = LastSeletedIndex == 3 && App.Locator.PDFPageExport.PdfPageInfos.Count > 15;
-            if (LastSeletedIndex != selectedIndex && (hasPdfSplit || hasPdfExport || hasPdfDelet))
+            var hasPdfSplit = lastSelectedIndex == 0 && App.Locator.PDFSplit.PdfPageInfos.Count > 15;
+            var hasPdfDelet = lastSelectedIndex == 2 && App.Locator.PDFPageDelet.PdfPageInfos.Count > 15;
+            var hasPdfExport = lastSelectedIndex == 3 && App.Locator.PDFPageExport.PdfPageInfos.Count > 15;
+            if (lastSelectedIndex != selectedIndex && (hasPdfSplit || hasPdfExport || hasPdfDelet))
             {
                 if (MessageBox.Show("离开此功能会清空此列表，是否离开？", System.Reflection.Assembly.GetExecutingAssembly()
                         .GetName()
                         .Name, MessageBoxButton.YesNo).Equals(MessageBoxResult.Yes))
                 {
-                    switch (LastSeletedIndex)
+                    switch (lastSelectedIndex)
                     {
                         case 0:
                             App.Locator.PDFSplit.Clear();
@@ -92,7 +91,7 @@ namespace PDFConverter.ViewModel
                 }
                 else
                 {
-                    TabControl.SelectedIndex = LastSeletedIndex;
+                    tabControl.SelectedIndex = lastSelectedIndex;
                 }
             }
         }
@@ -100,14 +99,14 @@ namespace PDFConverter.ViewModel
         /// 切换页面时记录当前功能类型
         /// </summary>
         /// <param name="EventArgs"></param>
-        private void ChangeModeMethod(SelectionChangedEventArgs EventArgs)
+        private void ChangeModeMethod(SelectionChangedEventArgs eventArgs)
         {
-            if (EventArgs.Source is TabControl Tab)
+            if (eventArgs.Source is TabControl tab)
             {
                 //取当前页面的转换类型
-                var converType = (ConvertType)((TabItem)Tab.SelectedItem).GetValue(Helper.TabItemAttach.ConvertTypeProperty);
+                var convertType = (ConvertType)((TabItem)tab.SelectedItem).GetValue(Helper.TabItemAttach.ConvertTypeProperty);
                 //赋值
-                ShowConvertType = converType;
+                ShowConvertType = convertType;
             }
         }
         /// <summary>
