@@ -413,15 +413,13 @@ namespace PDFConverter.Models
         internal virtual void LoadFile()
         {
             LoadState = LoadState.Loading;
-            string fileName = Path.GetFileName(sourcePath);
-            FileName = fileName;
+            FileName = Path.GetFileName(sourcePath);
             if (!CheckFileExist(sourcePath))
             {
                 return;
             }
             FileInfo fileInfo = new FileInfo(sourcePath);
-            var fileSize = fileInfo.Length;
-            FileSize = fileSize;
+            FileSize = fileInfo.Length;
         }
 
         /// <summary>

@@ -52,7 +52,6 @@ namespace PDFConverter.Models
         protected override string GetSaveExtension()
         {
             string extension = "pdf";
-            var vm = App.Locator.PDFToTaskViewModel;
             switch (ConvertType)
             {
                 case ConvertType.PDFAddWatermark:

@@ -35,7 +35,7 @@ namespace PDFConverter.ViewModel
                 ObservableCollection<ConvertTaskModel> currentList = null;
                 if (ShowConvertType == ConvertType.PDFAddWatermark)
                 {
-                    currentList = Pdf2WordList;
+                    currentList = PdfAddWatermarkList;
                 }
                 return currentList;
             }
@@ -52,7 +52,7 @@ namespace PDFConverter.ViewModel
         /// <summary>
         /// 添加水印任务列表
         /// </summary>
-        public ObservableCollection<ConvertTaskModel> Pdf2WordList { get; set; }
+        public ObservableCollection<ConvertTaskModel> PdfAddWatermarkList { get; set; }
             = new ObservableCollection<ConvertTaskModel>();
 
 
@@ -137,9 +137,9 @@ namespace PDFConverter.ViewModel
                 $"{MethodBase.GetCurrentMethod().DeclaringType.FullName} {MethodBase.GetCurrentMethod().Name}");
             if (taskModel.ConvertType == ConvertType.PDFAddWatermark)
             {
-                if (!(CheckTaskExistState(Pdf2WordList.ToList(), taskModel)))
+                if (!(CheckTaskExistState(PdfAddWatermarkList.ToList(), taskModel)))
                 {
-                    Pdf2WordList.Add(taskModel);
+                    PdfAddWatermarkList.Add(taskModel);
                 }
 
 
@@ -204,7 +204,6 @@ namespace PDFConverter.ViewModel
                 WaterToolModel = model;
                 if (taskModel == null)
                 {
-                    var folder = OutputCustomPath;
                     base.StartAllConvert();
                 }
                 else
@@ -416,11 +415,11 @@ namespace PDFConverter.ViewModel
         /// <returns></returns>
         public bool PasswordSureAction(FileInfo fileInfo, string password)
         {
-            string timestamp = DateTime.Now.ToString("MM-dd-HH-mm-ss") + "-" + Path.GetFileName(fileInfo.FullName);
+            string fileName = DateTime.Now.ToString("MM-dd-HH-mm-ss") + "-" + Path.GetFileName(fileInfo.FullName);
 
             PdfDocument pdfDocument;
             string folder = "DecryptedFiles";
-            string decryptedFilePath = PathUtils.CreatUserRoleFilePath(timestamp, folder);
+            string decryptedFilePath = PathUtils.CreatUserRoleFilePath(fileName, folder);
 
             try
             {

@@ -161,8 +161,8 @@ namespace PDFConverter.ViewModel
 		{
 			PdfSharp.Pdf.PdfDocument outputDocument;
 			var time = DateTime.Now.ToString("MM-dd-hh-mm-ss");
-			var psdPath = Path.GetFileName(FilePath);
-			var fileName = $"{time}-{psdPath}";
+			var sourceFileName = Path.GetFileName(FilePath);
+			var fileName = $"{time}-{sourceFileName}";
 			string outFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), fileName);
 			try
 			{
@@ -207,8 +207,8 @@ namespace PDFConverter.ViewModel
 			if (outputDocument != null && outputDocument.PageCount > 0)
 			{
 				outputDocument.SecurityHandler.SetEncryptionToNoneAndResetPasswords();
-				string privilege = "";
-				if (outputDocument.CanSave(ref privilege))
+				string errorMessage = "";
+				if (outputDocument.CanSave(ref errorMessage))
 				{
 					outputDocument.Save(outFilePath);
 					GetFileDetailsInfo(new[] { outFilePath });
@@ -309,7 +309,7 @@ namespace PDFConverter.ViewModel
 			{
 				NetPowAnalysisManager.TrackCustomEventReport(eventName, "", eventActionType, "开始");
 				var list = PdfFileDetails.Where(x => x.IsChecked).ToList();
-				await DeleSelePagesAsync(list, eventName, eventActionType);
+				await DeleteSelectedPagesAsync(list, eventName, eventActionType);
 			}
 			else
 			{
@@ -323,12 +323,12 @@ namespace PDFConverter.ViewModel
 				{
 					NetPowAnalysisManager.TrackCustomEventReport(eventName, "", eventActionType, "开始");
 					var list = PdfFileDetails.Where(x => x.IsChecked).ToList();
-					await DeleSelePagesAsync(list, eventName, eventActionType);
+					await DeleteSelectedPagesAsync(list, eventName, eventActionType);
 				}
 			}
 		}
 
-		public async Task DeleSelePagesAsync(List<PdfFileDetail> list,string eventName, string eventActionType)
+		public async Task DeleteSelectedPagesAsync(List<PdfFileDetail> list,string eventName, string eventActionType)
 		{
 			if (list.Count > 0)
 			{
@@ -528,7 +528,7 @@ namespace PDFConverter.ViewModel
 				for (int i = 0; i < pageCount; i++)
 				{
 					System.Drawing.Size size = new System.Drawing.Size(100, 140);
-					var outputPath = Path.Combine(OutPath, $"{pdfFile.FileName}_{i}{".jpg"}");
+					var outputPath = Path.Combine(OutPath, $"{pdfFile.FileName}_{i}.jpg");
 					RenderPage(filePath, i, size, outputPath);
 				}
 			}

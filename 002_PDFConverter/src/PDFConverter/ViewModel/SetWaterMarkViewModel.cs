@@ -182,7 +182,7 @@ namespace PDFConverter.ViewModel
             }
 
 
-            this.SureDelegate?.Invoke(model, this.TaskModel == null ? null : this.TaskModel);
+            this.SureDelegate?.Invoke(model, this.TaskModel);
         }
     }
 }

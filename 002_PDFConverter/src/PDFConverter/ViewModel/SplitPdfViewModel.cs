@@ -272,12 +272,11 @@ namespace PDFConverter.ViewModel
                                         {
                                             if (param < pdf.TotalPages)
                                             {
-                                                pages = string.Format("{0},{1}", param.ToString(), pdf.TotalPages.ToString()).ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                                                pages = string.Format("{0},{1}", param, pdf.TotalPages).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                                             }
                                             else
                                             {
-                                                var total = pdf.TotalPages;
-                                                pages = total.ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                                                pages = pdf.TotalPages.ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                                             }
                                         }
                                     }
@@ -288,7 +287,7 @@ namespace PDFConverter.ViewModel
                                             var newPath = Path.Combine(OutPath, string.Format("{0}_{1} {2}", pdf.FileName, startPage, Path.GetExtension(pdf.FilePath)));
                                             PdfExtractorUtility.ExtractPages(pdf.FilePath, newPath, startPage, page == pages.Last() || endpage > pdf.TotalPages ? pdf.TotalPages : endpage);
                                             startPage = endpage + 1;
-                                            pdf.Progress = (int)((double)index / (double)pages.Count() * 100);
+                                            pdf.Progress = (int)((double)index / pages.Count() * 100);
                                             index++;
                                         }
 
@@ -332,7 +331,7 @@ namespace PDFConverter.ViewModel
                                                 PdfExtractorUtility.ExtractPages(pdf.FilePath, outPath, param1 > pdf.TotalPages ? pdf.TotalPages : param1, param2 > pdf.TotalPages ? pdf.TotalPages : param2);
                                             }
                                         }
-                                        pdf.Progress = (int)((double)index / (double)splitPage.Count() * 100);
+                                        pdf.Progress = (int)((double)index / splitPage.Count() * 100);
                                         index++;
                                     }
                                     result = true;

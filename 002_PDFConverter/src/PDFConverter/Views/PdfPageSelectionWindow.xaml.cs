@@ -52,7 +52,7 @@ namespace PDFConverter.Views
         {
             if (ViewModel.IsLoaded)
             {
-                var listIndex = ViewModel.PdfPageInfos.Where(x => x.IsChecked).Cast<PdfPageInfo>().OrderBy(x => x.PageIndex).Select(y => y.PageIndex).ToList();
+                var listIndex = ViewModel.PdfPageInfos.Where(x => x.IsChecked).OrderBy(x => x.PageIndex).Select(y => y.PageIndex).ToList();
                 if (listIndex.Count > 0)
                 {
                     TxtPageIndex.Text = QueueString(string.Join(",", listIndex));
@@ -63,8 +63,8 @@ namespace PDFConverter.Views
                 {
                     TxtPageIndex.Text = string.Empty;
                 }
-                var ss = ViewModel.PdfPageInfos.Where(e => e.IsChecked);
-                SelectNumberOfPagesTB.Text = $@"已选择{ss.Count()}张页面";
+                var selectedPages = ViewModel.PdfPageInfos.Where(e => e.IsChecked);
+                SelectNumberOfPagesTB.Text = $@"已选择{selectedPages.Count()}张页面";
             }
         }
 

@@ -8,7 +8,6 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Windows;
-using Utils = PDFConverter.Tool.Utils;
 
 namespace PDFConverter.Models.Progress
 {
