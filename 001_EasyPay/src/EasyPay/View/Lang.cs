@@ -40,7 +40,7 @@ namespace EasyPay.View
                         dict.Add(language, res);
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
 
                 }
@@ -73,7 +73,7 @@ namespace EasyPay.View
 
                 return res;
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
