@@ -775,9 +775,9 @@ namespace PDFConverter.ViewModel
         protected override void AllConvertTaskCompleted(float successRate)
         {
             var eventName = "PDF转换";
-            var dictinary = new Dictionary<string, string>();
-            dictinary.Add("成功率", successRate.ToString());
-            NetPowAnalyTool.SendTransRateReporty("转换成功率",ShowConvertType.ToString(), eventName, dictinary);
+            var dictionary = new Dictionary<string, string>();
+            dictionary.Add("成功率", successRate.ToString());
+            NetPowAnalyTool.SendTransRateReporty("转换成功率",ShowConvertType.ToString(), eventName, dictionary);
             if(SettingService.Instance.IsVip == false)
             {
                 Application.Current.Dispatcher.Invoke(()=> { 

@@ -157,14 +157,14 @@ namespace PDFConverter.ViewModel
         {
             PdfSharp.Pdf.PdfDocument doc;
             var newName = DateTime.Now.ToString("MM-dd-hh-mm-ss") + "-" + Path.GetFileName(FilePath);
-            var outputDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), newName);
+            var outputPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), newName);
 
             try
             {
-                string result = PdfExtractorUtility.Decode(FilePath, outputDir, password);
+                string result = PdfExtractorUtility.Decode(FilePath, outputPath, password);
                 if (string.IsNullOrEmpty(result))
                 {
-                    doc = PdfReader.Open(outputDir, password, PdfDocumentOpenMode.Modify);
+                    doc = PdfReader.Open(outputPath, password, PdfDocumentOpenMode.Modify);
                 }
                 else
                 {
@@ -202,9 +202,9 @@ namespace PDFConverter.ViewModel
                 string error = "";
                 if (doc.CanSave(ref error))
                 {
-                    doc.Save(outputDir);
-                    this.GetFileDetailsInfo(new string[] { outputDir });
-                    this.ConvertToImages(outputDir);
+                    doc.Save(outputPath);
+                    this.GetFileDetailsInfo(new string[] { outputPath });
+                    this.ConvertToImages(outputPath);
                 }
                 else
                 {
@@ -329,7 +329,7 @@ namespace PDFConverter.ViewModel
                 PdfFileDetail pdf = list.First();
                 pdf.Progress = 0;
                 var result = false;
-                var outPutFie = Path.Combine(OutPath, pdf.FileName + "_" + DateTime.Now.ToString("HH_mm_ss") + Path.GetExtension(pdf.FilePath));
+                var outputFile = Path.Combine(OutPath, pdf.FileName + "_" + DateTime.Now.ToString("HH_mm_ss") + Path.GetExtension(pdf.FilePath));
                 if (!File.Exists(pdf.FilePath))
                 {
                     NetPowAnalysisManager.TrackCustomEventReport(eventName, "", eventActionType, "失败");
@@ -350,7 +350,7 @@ namespace PDFConverter.ViewModel
                             PdfPageSelectIndex = PdfPageSelectIndex.Take(5).ToList();
                         }
                         pdf.Progress = 0.01f;
-                        result = PdfExtractorUtility.ExportPages(pdf.FilePath, outPutFie, PdfPageSelectIndex);
+                        result = PdfExtractorUtility.ExportPages(pdf.FilePath, outputFile, PdfPageSelectIndex);
                         pdf.Progress = 1;
                     }
                     catch (Exception)
@@ -362,7 +362,7 @@ namespace PDFConverter.ViewModel
                 if (result)
                 {
                     System.Diagnostics.Process.Start("Explorer", "/select,"
-                        + outPutFie);
+                        + outputFile);
                     NetPowAnalysisManager.TrackCustomEventReport(eventName, "", eventActionType, "结束");
                     GoogleAnalysis.Shared.AnalysisServices.SendDataBuriedPoint("PDF-PDF提取页面-提取页面");
                 }

@@ -157,11 +157,11 @@ namespace PDFConverter.ViewModel
                     string[] conditionArrays = str.Trim().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                     foreach (string condition in conditionArrays)
                     {
-                        string[] oerations = condition.Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        if (oerations.Count() == 1)
+                        string[] operations = condition.Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        if (operations.Count() == 1)
                         {
                             int pageNumber;
-                            if (int.TryParse(oerations[0], out pageNumber))
+                            if (int.TryParse(operations[0], out pageNumber))
                             {
                                 int pageIndex = (pageNumber > PdfPageInfos.Count) ? PdfPageInfos.Count : pageNumber;
                                 if (pageIndex > 0 && PdfPageInfos[pageIndex - 1] != null)
@@ -170,11 +170,11 @@ namespace PDFConverter.ViewModel
                                 }
                             }
                         }
-                        else if (oerations.Count() == 2)
+                        else if (operations.Count() == 2)
                         {
                             int startIndex;
                             int endIndex;
-                            if (int.TryParse(oerations[0], out startIndex) && int.TryParse(oerations[1], out endIndex))
+                            if (int.TryParse(operations[0], out startIndex) && int.TryParse(operations[1], out endIndex))
                             {
                                 for (int i = startIndex; i <= endIndex && i <= PdfPageInfos.Count; i++)
                                 {
@@ -254,9 +254,9 @@ namespace PDFConverter.ViewModel
                     Application.Current?.Dispatcher.Invoke(() =>
                     {
                         using (Stream stream = bitmap.AsBmpStream())
-                        using (System.Drawing.Image immage = System.Drawing.Image.FromStream(stream))
+                        using (System.Drawing.Image image = System.Drawing.Image.FromStream(stream))
                         {
-                            using (System.Drawing.Image thumbnail = immage.GetThumbnailImage(100, 140, null, IntPtr.Zero))
+                            using (System.Drawing.Image thumbnail = image.GetThumbnailImage(100, 140, null, IntPtr.Zero))
                             {
                                 pageInfo.PageImage = thumbnail.ToBitmapImage();
                             }

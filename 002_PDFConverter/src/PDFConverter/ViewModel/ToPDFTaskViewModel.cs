@@ -609,9 +609,9 @@ namespace PDFConverter.ViewModel
                 {
                     _ = LimitToastHelp.ShowLimitToastAsync(eventName, ShowConvertType, false, false);
                 }
-                var preporty = new Dictionary<string, string>();
-                preporty.Add("成功率",successRate.ToString());
-                NetPowAnalyTool.SendTransRateReporty("转换成功率", ShowConvertType.ToString(),eventName, preporty);
+                var properties = new Dictionary<string, string>();
+                properties.Add("成功率",successRate.ToString());
+                NetPowAnalyTool.SendTransRateReporty("转换成功率", ShowConvertType.ToString(),eventName, properties);
             });
         }
         # endregion

@@ -19,9 +19,9 @@ namespace PDFConverter.Views
         }
 
         /// <summary>
-        /// currentlaungName
+        /// currentLanguageName
         /// </summary>
-        public string currentlaungName = "zh-CN.xaml";
+        public string currentLanguageName = "zh-CN.xaml";
 
         /// <summary>
         /// 切换语言选择
@@ -35,18 +35,18 @@ namespace PDFConverter.Views
                 return;
             }
 
-            var seletedName = LanguageCombox.SelectedValue?.ToString();
+            var selectedName = LanguageCombox.SelectedValue?.ToString();
 
             if (Application.Current.Resources.MergedDictionaries.Count > 0)
             {
-                Application.Current.Resources.MergedDictionaries.Remove(Application.Current.Resources.MergedDictionaries.FirstOrDefault(v => v.Source.ToString().Contains(currentlaungName)));
+                Application.Current.Resources.MergedDictionaries.Remove(Application.Current.Resources.MergedDictionaries.FirstOrDefault(v => v.Source.ToString().Contains(currentLanguageName)));
             }
 
             ResourceDictionary resource = new ResourceDictionary();
-            resource.Source = new System.Uri(@"\Resources\" + seletedName, System.UriKind.Relative);
+            resource.Source = new System.Uri(@"\Resources\" + selectedName, System.UriKind.Relative);
             Application.Current.Resources.MergedDictionaries.Add(resource);
 
-            currentlaungName = seletedName;
+            currentLanguageName = selectedName;
         }
 
         /// <summary>

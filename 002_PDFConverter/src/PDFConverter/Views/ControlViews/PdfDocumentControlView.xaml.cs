@@ -115,8 +115,8 @@ namespace PDFConverter.Views.ControlViews
             var listBoxItem = PageThumbListBox.ItemContainerGenerator.ContainerFromItem((sender as System.Windows.Controls.Border).DataContext) as ListBoxItem;
             if (listBoxItem != null)
             {
-                var modle = listBoxItem.Content as ItemModel;
-                PageListBox.ScrollIntoView(PageListBox.Items[modle.CurrentPageIndex]);
+                var model = listBoxItem.Content as ItemModel;
+                PageListBox.ScrollIntoView(PageListBox.Items[model.CurrentPageIndex]);
             }
         }
 
