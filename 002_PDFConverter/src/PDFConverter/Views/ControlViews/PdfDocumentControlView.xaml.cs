@@ -83,19 +83,6 @@ namespace PDFConverter.Views.ControlViews
             PageThumbListBox.ItemsSource = pdfList;
         }
 
-        public class ItemModel
-        {
-            public string ToolTip { get; set; }
-
-            public int CurrentPageIndex { get; set; }
-
-            public int FormatIndex { get; set; }
-
-            public List<Visual> CurrentVisualList { get; set; }
-
-            public byte[] ImageData { get; set; }
-        }
-       
         /// <summary>
         /// 触发ListBox里面的ScrollViewer的滚动事件
         /// </summary>
